@@ -1,0 +1,5 @@
+using com.seltavio.kernel;
+/// <summary>
+/// Parameterless callback with no result.
+/// </summary>
+public delegate void SkillCallBack();
