@@ -1,11 +1,7 @@
 using com.seltavio.bus.adventure;
-using com.seltavio.bus.event_inflogtype;
-using com.seltavio.bus.gooditem;
 using com.seltavio.bus.hero;
-using com.seltavio.bus.hero.dao;
 using com.seltavio.json;
 using com.seltavio.kernel;
-using com.seltavio.kernel.cache;
 using System;
 using System.Collections.Generic;
 using System.Security.Permissions;

@@ -379,7 +379,7 @@ public class PlayManager
     /// otherwise queued in heroItems. Other items stack, capped at maxNum: holding 90 with maxNum
     /// 99 and adding 20 stores 99.
     /// </summary>
-    public void addItem(int itemNo, int count,BasePage page)
+    public void addItem(int itemNo, int count,BasePage page = null)
     {
         ItemConfigDao itemDao = this.getConfigDao<ItemConfigDao>();        
         ItemConfig itemConf = itemDao.findByNo(itemNo);

@@ -98,7 +98,7 @@ public class Skill : PauseBehaviour
 	}
 	
 	//传id 根据id 创建Skill 对象
-	public static Skill createSkill(int id,int level,bool isMajor,Hero owner,Hero target){
+	public static Skill createSkill(int id,int level,bool isMajor,Hero owner,Hero target = null){
 		com.seltavio.bus.hero.HeroSkillConfig config = UIManager.findConfigDao<com.seltavio.bus.hero.HeroSkillConfigDao>().query("skillNo = "+id + " and level = "+level)[0];
 		//通过skillType(全类名)反射生成该Skill
 		System.Type type = owner.GetType().Assembly.GetType( config.skillType);

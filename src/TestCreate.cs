@@ -10,8 +10,6 @@ using Object = UnityEngine.Object;
 using Logger = com.seltavio.kernel.Logger;
 using com.seltavio.bus.adventure;
 using com.seltavio.json;
-using com.seltavio.command;
-using com.seltavio.util;
 
 /// <summary>
 /// Battle scene controller. Start loads configs, then asset bundles, then places heroes and

@@ -9,7 +9,7 @@ namespace com.seltavio.kernel
         /// Walks the InnerException chain, so each nested message appears in order as {msg}, and
         /// the text keeps a trailing comma.
         /// </summary>
-        public static void Log(String tag, Exception ex)
+        public static void Log(String tag, Exception ex = null)
         {
             String str = tag + ":";
             Exception e = ex;

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using com.seltavio.bus.user;
+using com.seltavio.kernel;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules under every job: the wire format, CQL, table loading, pausable timers; and J29.</summary>
+public class KernelTests
+{
+    [Fact]
+    public void MessageRoundTripKeepsTheReplyFieldsTheClientReads()
+    {
+        Message m = Message.newMsg(new object[] { 10100, 5L, "bob", 10100, 7L, 0,
+            new[] { 1, 2 }, new[] { 3, 4 }, new[] { 9L, 10L }, new[] { "{}", "x" }, null, true });
+        byte[] bytes = Message.msg2Bytes(m);
+        Assert.Equal(bytes.Length, BitConverter.ToInt32(bytes, 0));
+        Message back = Message.byte2Msg(bytes);
+        Assert.Equal(10100, back.MsgId);
+        Assert.Equal(7L, back.replyTimeTick);
+        Assert.Equal(new[] { 9L, 10L }, (long[])back.data[8]);
+        Assert.Equal(new[] { "{}", "x" }, (string[])back.data[9]);
+        Assert.Null(back.data[10]);
+        Assert.True((bool)back.data[11]);
+        Assert.Throws<ArgumentOutOfRangeException>(() => Message.byte2Msg(new byte[] { 200, 0, 0, 0, 1 }));
+    }
+
+    [Fact]
+    public void RecvBufferSplitsTwoFramesThatArriveInPieces()
+    {
+        Message a = Message.newMsg(new object[] { 10004, 1L, "u", 777001, 1L, 0, 5, 6L });
+        Message b = Message.newMsg(new object[] { 10004, 2L, "u", 777002, 2L, 0, 8, 9L });
+        List<byte> all = new List<byte>(Message.msg2Bytes(a));
+        all.AddRange(Message.msg2Bytes(b));
+        lock (NetManager.inRecvMsg) NetManager.inRecvMsg.Clear();
+        RecvBuffer buf = new RecvBuffer();
+        byte[] bytes = all.ToArray();
+        for (int i = 0; i < bytes.Length; i += 7) buf.addData(bytes, i, Math.Min(7, bytes.Length - i));
+        Assert.Equal(2, NetManager.inRecvMsg.Count);
+        Assert.Equal(5, (int)NetManager.inRecvMsg[0].data[6]);
+        Assert.Equal(9L, (long)NetManager.inRecvMsg[1].data[7]);
+        Assert.Equal(0, buf.offset);
+        lock (NetManager.inRecvMsg) NetManager.inRecvMsg.Clear();
+        Assert.Throws<Exception>(() => new RecvBuffer().addData(new byte[] { 2, 0, 0, 0 }, 0, 4));
+    }
+
+    public class Row { public int level; public string name; public float rate; }
+
+    [Fact]
+    public void CqlHandlesAndOrParenthesesEachOperatorAndStrings()
+    {
+        Row r = new Row { level = 5, name = "abc", rate = 1.5f };
+        Assert.True(CQLParse.parse("level = 5 and name = abc", r));
+        Assert.False(CQLParse.parse("level = 5 and name != abc", r));
+        Assert.True(CQLParse.parse("level > 9 or level < 6", r));
+        Assert.True(CQLParse.parse("level >= 5 and level <= 5 and level != 4", r));
+        Assert.False(CQLParse.parse("level > 5 or level < 5", r));
+        Assert.True(CQLParse.parse("(level = 1 or level = 5) and (rate > 1 and rate < 2)", r));
+        Assert.False(CQLParse.parse("(level = 1 or level = 2) and rate > 1", r));
+        Assert.True(CQLParse.parse("LEVEL = 5", r));
+    }
+
+    [Fact]
+    public void DaoLoadsCsvFromThePersistentFolder()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir + "/YDATA/assets/configs");
+        File.WriteAllText(dir + "/YDATA/assets/configs/StringTable.csv",
+            "name,value\r\nhello,\"a, \"\"b\"\"\"\r\nbad\nplain,text\n");
+        string old = Application.persistentDataPath;
+        Application.persistentDataPath = dir;
+        try
+        {
+            StringTableConfigDao dao = new StringTableConfigDao();
+            Assert.Equal(2, dao.getConfigs().Count);
+            Assert.Equal("a, \"b\"", dao.findByName("hello").value);
+            Assert.Equal("text", dao.findByName("plain").value);
+            Assert.Null(dao.findByName("bad"));
+            Assert.Null(dao.findByName("name"));
+        }
+        finally { Application.persistentDataPath = old; }
+    }
+
+    [Fact]
+    public void PauseBehaviourTimersStandStillWhilePaused()
+    {
+        GameObject go = new GameObject("timer");
+        PauseBehaviour p = go.AddComponent<PauseBehaviour>();
+        int fired = 0;
+        p.addPauseInvoke(() => fired++, "f", 1f);
+        Time.deltaTime = 0.6f;
+        p.behaviour();
+        p.isPause = true;
+        p.behaviour();
+        p.behaviour();
+        Assert.Equal(0, fired);
+        p.isPause = false;
+        p.behaviour();
+        Assert.Equal(1, fired);
+        Assert.Empty(p.invokes);
+        UnityEngine.Object.Destroy(go);
+    }
+
+    [Fact]
+    public void J29NavTestTurnsAndMovesTowardItsTarget()
+    {
+        GameObject target = new GameObject("target");
+        target.transform.position = new Vector3(10, 0, 0);
+        GameObject go = new GameObject("nav");
+        NavTest nav = go.AddComponent<NavTest>();
+        nav.target = target;
+        float before = Vector3.Distance(go.transform.position, target.transform.position);
+        for (int i = 0; i < 60; i++) Engine.Frame(1f / 30);
+        Vector3 p = go.transform.position;
+        Assert.True(p.x > 1f && Math.Abs(p.z) < 0.01f);
+        Assert.True(Vector3.Distance(p, target.transform.position) < before - 1f);
+        UnityEngine.Object.Destroy(go);
+        UnityEngine.Object.Destroy(target);
+        Engine.Frame(0);
+    }
+}
