@@ -1,0 +1,238 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using com.seltavio.bus.hero;
+using com.seltavio.bus.item;
+using com.seltavio.bus.user;
+using com.seltavio.kernel;
+using UnityEngine;
+using Xunit;
+
+/// <summary>J1-J8 and J28 through scene 0 against the server stand-in, and the tables and network rules they rest on.</summary>
+public class AccountTests
+{
+    [Fact]
+    public void J1StartCopiesDataOnceLoadsEveryTableAndShowsTheLoginPage()
+    {
+        string dir = Play.Start();
+        Assert.True(File.Exists(dir + "/YDATA/assets/configs/Hero.csv"));
+        Assert.Equal("first load ..\r\n", FirstLoad.gui_debug_txt);
+        Assert.Equal(39, UIManager.configDaos.Count);
+        foreach (object loaded in UIManager.configDaos.Values)
+        {
+            object dao = Activator.CreateInstance(loaded.GetType());
+            int rows = ((System.Collections.ICollection)dao.GetType().GetMethod("getConfigs").Invoke(dao, null)).Count;
+            string name = dao.GetType().Name;
+            if (name.StartsWith("Item") || name.StartsWith("Hero") || name.StartsWith("Team") || name.StartsWith("Adventure") || name == "StringTableConfigDao")
+                Assert.True(rows > 0, name);
+        }
+        Assert.True(Play.Active("LoginPage/LoginView/LoginBtn"));
+        Assert.True(Play.Active("LoginPage/EnterGameView/startGame"));
+        File.Delete(dir + "/YDATA/assets/configs/Hero.csv");
+        Play.Start(dir);
+        Assert.Equal(string.Empty, FirstLoad.gui_debug_txt);
+        Assert.False(File.Exists(dir + "/YDATA/assets/configs/Hero.csv"));
+    }
+
+    [Fact]
+    public void TableFindersKeepTheirBandsAndUniqueness()
+    {
+        Play.Start();
+        TeamExpConfigDao team = UIManager.findConfigDao<TeamExpConfigDao>();
+        Assert.Equal(1, team.findByExp(0).level);
+        Assert.Equal(1, team.findByExp(99).level);
+        Assert.Equal(2, team.findByExp(100).level);
+        Assert.Null(team.findByExp(-1));
+        BuyCountConfigDao buy = UIManager.findConfigDao<BuyCountConfigDao>();
+        Assert.Equal(10, buy.findByCount(2, 0).needNum);
+        Assert.Equal(20, buy.findByCount(3, 0).needNum);
+        Assert.Equal(5000, buy.findByCount(0, 1).buyNum);
+        HeroExpConfigDao heroExp = UIManager.findConfigDao<HeroExpConfigDao>();
+        Assert.Equal(1, heroExp.findByExp(2, 99).level);
+        Assert.Equal(2, heroExp.findByExp(2, 100).level);
+        Assert.Null(heroExp.findByExp(99, 0));
+        ItemConfigDao items = UIManager.findConfigDao<ItemConfigDao>();
+        Assert.Equal(201, items.findByRealNo(1, 1).itemNo);
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir + "/YDATA/assets/configs");
+        File.WriteAllText(dir + "/YDATA/assets/configs/Item.csv", "h\n7,a,9,d,1,3,,x,0\n8,b,9,d,1,3,,x,0\n9,c,9,d,1,4,,x,0\n");
+        string old = Application.persistentDataPath;
+        Application.persistentDataPath = dir;
+        ItemConfigDao dup = new ItemConfigDao();
+        Application.persistentDataPath = old;
+        Assert.Null(dup.findByRealNo(1, 3));
+        Assert.Equal(9, dup.findByRealNo(1, 4).itemNo);
+    }
+
+    [Fact]
+    public void J2LogInShowsTheMainScreenOrTheErrors()
+    {
+        Play.Start();
+        Driver.Click("LoginPage/LoginView/LoginBtn");
+        Assert.Equal("length <3", Play.ErrorText);
+        Play.CloseError();
+        string user = Play.LoginNew();
+        Assert.True(Play.Active("MainScrollPage/MainScrollContent/Call"));
+        Assert.False(Play.Active("LoginPage"));
+        Assert.Equal("50000", Play.Text("TopMenu/MoneyPanel/Text"));
+        Assert.Equal("2000", Play.Text("TopMenu/DiamondsPanel/Text"));
+        Assert.Equal(Play.Account.tili + "/55", Play.Text("TopMenu/TiliPanel/Text"));
+
+        Play.Start();
+        Driver.Type("LoginPage/LoginView/username/usernameInput", user);
+        Driver.Type("LoginPage/LoginView/password/passwordInput", "wrong!");
+        Driver.Click("LoginPage/LoginView/LoginBtn");
+        Play.Until(() => !string.IsNullOrEmpty(Play.ErrorText));
+        Assert.Equal("Wrong password.", Play.ErrorText);
+        Assert.Equal("", PlayerPrefs.GetString("userId"));
+    }
+
+    [Fact]
+    public void J3RegisterMakesTheAccountAndCancelGoesBack()
+    {
+        Play.Start();
+        Driver.Click("LoginPage/LoginView/RegBtn");
+        Assert.False(Play.Active("LoginPage/LoginView"));
+        Driver.Click("LoginPage/RegView/reg_cancel");
+        Assert.True(Play.Active("LoginPage/LoginView"));
+        Assert.False(Play.Active("LoginPage/RegView"));
+        Driver.Click("LoginPage/LoginView/RegBtn");
+        string user = Play.NewUser();
+        Driver.Type("LoginPage/RegView/reg_username/usernameInput", user);
+        Driver.Type("LoginPage/RegView/reg_password/passwordInput", "pw123");
+        Driver.Click("LoginPage/RegView/reg_OK");
+        Play.Until(() => Play.Active("LoginPage/SetNickNameView") && !Play.Active("LoginPage/RegView"));
+        Assert.Equal("pw123", Play.Server.accounts[user].password);
+    }
+
+    [Fact]
+    public void J4StartGameUsesTheSavedLoginAlsoAfterARestart()
+    {
+        string dir = Play.Start();
+        Driver.Click("LoginPage/EnterGameView/startGame");
+        Assert.False(Play.Active("LoginPage/EnterGameView"));
+        Assert.True(Play.Active("LoginPage/LoginView"));
+        string user = Play.LoginNew();
+        Play.Start(dir);
+        Driver.Click("LoginPage/EnterGameView/startGame");
+        Play.Until(() => Play.Active("MainScrollPage") && PlayManager.instance.heroTabel.Count == 1);
+        Assert.Equal(user, PlayManager.instance.userId);
+        Assert.Equal("Nick" + user, PlayManager.instance.nickName);
+    }
+
+    [Fact]
+    public void J5ServerListOffersAHundredAndLabelsTheChosenOne()
+    {
+        Play.Start();
+        Driver.Click("LoginPage/EnterGameView/ServerList");
+        Assert.False(Play.Active("LoginPage/EnterGameView"));
+        Assert.Equal(100, Driver.Find("LoginPage/ServerListView/SeverListScroll/ContentPanel").transform.childCount);
+        Driver.Click("LoginPage/ServerListView/SeverListScroll/ContentPanel/serverListPre(Clone)[7]");
+        Assert.Equal("7_server(des)", Play.Text("LoginPage/EnterGameView/ServerList/Text"));
+        Assert.False(Play.Active("LoginPage/ServerListView"));
+    }
+
+    [Fact]
+    public void J6NicknameIsSetOrRefusedWhenShort()
+    {
+        Play.Start();
+        string user = Play.NewUser();
+        Driver.Type("LoginPage/LoginView/username/usernameInput", user);
+        Driver.Type("LoginPage/LoginView/password/passwordInput", "secret");
+        Driver.Click("LoginPage/LoginView/LoginBtn");
+        Play.Until(() => Play.Active("LoginPage/SetNickNameView") && !Play.Active("LoginPage/LoginView"));
+        Driver.Type("LoginPage/SetNickNameView/nickName/nickNameInput", "ab");
+        Driver.Click("LoginPage/SetNickNameView/ConfirmBtn");
+        Assert.Equal("length <3", Play.ErrorText);
+        Driver.Type("LoginPage/SetNickNameView/nickName/nickNameInput", "Abe");
+        Driver.Click("LoginPage/SetNickNameView/ConfirmBtn");
+        Play.Until(() => Play.Active("MainScrollPage") && !Play.Active("LoginPage"));
+        Assert.Equal("Abe", Play.Server.accounts[user].nickName);
+    }
+
+    [Fact]
+    public void J7FirstHeroIsShownAndOwned()
+    {
+        Play.Start();
+        string user = Play.NewUser();
+        Driver.Type("LoginPage/LoginView/username/usernameInput", user);
+        Driver.Type("LoginPage/LoginView/password/passwordInput", "secret");
+        Driver.Click("LoginPage/LoginView/LoginBtn");
+        Play.Until(() => Play.Active("LoginPage/SetNickNameView") && !Play.Active("LoginPage/LoginView"));
+        Driver.Type("LoginPage/SetNickNameView/nickName/nickNameInput", "Newbie");
+        Driver.Click("LoginPage/SetNickNameView/ConfirmBtn");
+        Play.Until(() => Play.Active("NewHeroPage") && PlayManager.instance.heroTabel.Count == 1);
+        Assert.Equal("Knight", Play.Text("NewHeroPage/HeroImg/HeroName"));
+        Assert.Equal(1, Driver.Find("NewHeroPage/HeroImg/StarList").transform.childCount);
+        HeroInfo mine = (HeroInfo)PlayManager.instance.heroTabel[1];
+        Assert.Equal(((HeroInfo)Play.Server.accounts[user].heroTabel[1]).skillInfo, mine.skillInfo);
+        Driver.Click("NewHeroPage/Button");
+        Assert.False(Play.Active("NewHeroPage"));
+        Driver.Click("LeftMenu/Panel/Hero");
+        Transform list = Driver.Find("HeroPage/HeroListPanel/HeroList/HeroContent").transform;
+        List<string> owned = new List<string>();
+        foreach (Transform t in list)
+            if (t.FindChild("Lv").GetComponent<UnityEngine.UI.Text>().text == "lv.1") owned.Add(t.FindChild("HeroName").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal(new[] { "Knight" }, owned);
+    }
+
+    [Fact]
+    public void J8StaminaTextFollowsTheServer()
+    {
+        Play.Start();
+        Play.LoginNew();
+        Play.Account.tili = 17;
+        Play.Ui.handlerTiliTimer();
+        Play.Until(() => Play.Text("TopMenu/TiliPanel/Text") == "17/55");
+        Assert.Equal(17, PlayManager.instance.tili);
+    }
+
+    [Fact]
+    public void J28LeftMenuClosesAndOpensAndThePageRemembers()
+    {
+        Play.Start();
+        Play.LoginNew();
+        Driver.Call("Canvas", "setLeftMenu", false);
+        Assert.False(Play.Active("LeftMenu/Panel"));
+        Assert.True(Play.Active("LeftMenu/openBtn"));
+        Assert.False(((MainPageInfo)BasePage.pageHistory[0].info).leftMenu);
+        Driver.Call("Canvas", "setLeftMenu", true);
+        Assert.True(Play.Active("LeftMenu/Panel/Hero"));
+        Assert.False(Play.Active("LeftMenu/openBtn"));
+        Assert.True(((MainPageInfo)BasePage.pageHistory[0].info).leftMenu);
+    }
+
+    [Fact]
+    public void NetManagerCallsBackOnceTheWholeBatchHasComeAndHands10004ToTheTiliHandler()
+    {
+        NetManager.init(null);
+        Message a = Message.newMsg(new object[] { 10300, 11L, "u", 0, 0L, 0 });
+        Message b = Message.newMsg(new object[] { 11105, 12L, "u", 0, 0L, 0 });
+        List<Message> got = null;
+        NetManager.waitForMsgs.Clear();
+        NetManager.waitForMsgs.AddRange(new[] { a, b });
+        NetManager.msgCallBack = msgs => got = msgs;
+        lock (NetManager.inRecvMsg)
+        {
+            NetManager.inRecvMsg.Clear();
+            NetManager.inRecvMsg.Add(Message.newMsg(new object[] { 11105, 1L, "u", 11105, 12L, 0 }));
+            NetManager.inRecvMsg.Add(Message.newMsg(new object[] { 10300, 1L, "u", 10300, 99L, 0 }));
+        }
+        NetManager.dealMsgs();
+        Assert.Null(got);
+        lock (NetManager.inRecvMsg) NetManager.inRecvMsg.Add(Message.newMsg(new object[] { 10300, 1L, "u", 10300, 11L, 0 }));
+        NetManager.dealMsgs();
+        Assert.Equal(2, got.Count);
+        Assert.Equal(11105, got[0].MsgId);
+        Assert.Empty(NetManager.waitForMsgs);
+        lock (NetManager.inRecvMsg)
+        {
+            NetManager.inRecvMsg.Clear();
+            NetManager.inRecvMsg.Add(Message.newMsg(new object[] { 10004, 1L, "u", 0, 0L, 0, 42, 77L }));
+        }
+        NetManager.dealMsgs();
+        Assert.Equal(42, PlayManager.instance.tili);
+        Assert.Equal(77L, PlayManager.instance.tiliTime);
+        Assert.Empty(NetManager.inRecvMsg);
+    }
+}
