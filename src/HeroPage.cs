@@ -526,8 +526,9 @@ public class HeroPage : BasePage {
         // The reply carries the hero's full updated skill JSON at index 8. It replaces the stored
         // skillInfo outright instead of patching it.
         string skillInfo = (string)msg.data[8];
-        //cost
-        PlayManager.instance.costItem(1,skillNo);
+        //cost: the money the skill row showed, at the level before the reply's
+        HeroSkillJson upSkill = Utils.json2object<HeroSkillListJson>(skillInfo).list.Find(s => s.SkillNo == skillNo);
+        PlayManager.instance.costItem(1, heroSkillConfigDao.findBySkillNoAndLevel(skillNo, upSkill.Level - 1).money);
         //add skill
         HeroInfo heroInfo = (HeroInfo)PlayManager.instance.heroTabel[heroNo];
         heroInfo.skillInfo = skillInfo;

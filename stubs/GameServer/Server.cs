@@ -34,7 +34,7 @@ namespace GameServer
 
         /// <summary>What a new account starts with: item number and count.</summary>
         public static readonly int[][] StartingStock = {
-            new[] { 0, 2000 }, new[] { 1, 50000 }, new[] { 204, 20 }, new[] { 203, 10 },
+            new[] { 0, 2000 }, new[] { 1, 50000 }, new[] { 201, 30 }, new[] { 203, 10 }, new[] { 204, 20 },
             new[] { 401, 1 }, new[] { 402, 1 }, new[] { 403, 1 }, new[] { 404, 1 },
             new[] { 301, 1 }, new[] { 302, 1 }, new[] { 501, 12 }, new[] { 502, 3 } };
 
