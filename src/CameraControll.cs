@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using com.seltavio.kernel;
 using com.seltavio.bus.item;
 using com.seltavio.bus.hero;
+using com.seltavio.bus.adventure;
 
 /// <summary>
 /// The battle scene's controller on the battle camera: load bar, chest and money counters, the
@@ -67,7 +68,9 @@ public class CameraControll : MonoBehaviour
     public void showFail()
     {
         showPanel();
-        resultPanel.transform.FindChild("Fail").gameObject.SetActive(true);
+        Transform fail = resultPanel.transform.FindChild("Fail");
+        fail.gameObject.SetActive(true);
+        fail.FindChild("Title").GetComponent<Text>().text = UIManager.findConfigDao<AdventureConfigDao>().findByTaskNo(PlayManager.instance.curTaskNo).taskName;
     }
 
     public void showWin(int taskNo, int[] itemNos, int[] itemNums, int[] heroNos, int star)
@@ -75,6 +78,7 @@ public class CameraControll : MonoBehaviour
         showPanel();
         Transform win = resultPanel.transform.FindChild("Win");
         win.gameObject.SetActive(true);
+        win.FindChild("Title").GetComponent<Text>().text = UIManager.findConfigDao<AdventureConfigDao>().findByTaskNo(taskNo).taskName;
         Transform starList = win.FindChild("StarList");
         for (int i = 0; i < starList.childCount; i++)
         {

@@ -325,6 +325,15 @@ namespace UnityEngine
 
         public static IReadOnlyList<GameObject> Roots { get { return roots; } }
 
+        /// <summary>Exceptions thrown by scripts' messages, timers and coroutines, as Unity's console lists them.</summary>
+        public static List<string> Errors = new List<string>();
+
+        static void Fault(string where, Exception e)
+        {
+            Errors.Add(where + ": " + e);
+            Debug.Log(where + ": " + e);
+        }
+
         internal static MethodInfo Find(Type t, string name)
         {
             if (messages.TryGetValue((t, name), out MethodInfo found)) return found;
@@ -339,8 +348,9 @@ namespace UnityEngine
         {
             MethodInfo m = Find(mb.GetType(), name);
             if (m == null) return;
+            // As in Unity, an exception in one script's message is logged and the frame goes on.
             try { m.Invoke(mb, null); }
-            catch (TargetInvocationException e) { throw new Exception(mb.GetType().Name + "." + name + ": " + e.InnerException.Message, e.InnerException); }
+            catch (TargetInvocationException e) { Fault(mb.GetType().Name + "." + name, e.InnerException); }
         }
 
         public static void RegisterScene(int index, Action build) { scenes[index] = build; }
@@ -373,13 +383,15 @@ namespace UnityEngine
                 if (!p.target.destroyed)
                 {
                     MethodInfo m = Find(p.target.GetType(), p.method);
-                    if (m != null) m.Invoke(p.target, null);
+                    try { if (m != null) m.Invoke(p.target, null); }
+                    catch (TargetInvocationException e) { Fault(p.target.GetType().Name + "." + p.method, e.InnerException); }
                 }
             }
             foreach (Coroutine c in coroutines.ToList())
             {
                 if (c.owner.destroyed) c.done = true;
-                if (c.owner.gameObject.activeInHierarchy) c.Step();
+                try { if (c.owner.gameObject.activeInHierarchy) c.Step(); }
+                catch (Exception e) { c.done = true; Fault(c.owner.GetType().Name + " coroutine", e); }
             }
             coroutines.RemoveAll(c => c.done);
             foreach (MonoBehaviour mb in behaviours.ToList())
