@@ -136,11 +136,7 @@ public class AccountTests
     public void J6NicknameIsSetOrRefusedWhenShort()
     {
         Play.Start();
-        string user = Play.NewUser();
-        Driver.Type("LoginPage/LoginView/username/usernameInput", user);
-        Driver.Type("LoginPage/LoginView/password/passwordInput", "secret");
-        Driver.Click("LoginPage/LoginView/LoginBtn");
-        Play.Until(() => Play.Active("LoginPage/SetNickNameView") && !Play.Active("LoginPage/LoginView"));
+        string user = Play.LoginToNickname();
         Driver.Type("LoginPage/SetNickNameView/nickName/nickNameInput", "ab");
         Driver.Click("LoginPage/SetNickNameView/ConfirmBtn");
         Assert.Equal("length <3", Play.ErrorText);
@@ -154,11 +150,7 @@ public class AccountTests
     public void J7FirstHeroIsShownAndOwned()
     {
         Play.Start();
-        string user = Play.NewUser();
-        Driver.Type("LoginPage/LoginView/username/usernameInput", user);
-        Driver.Type("LoginPage/LoginView/password/passwordInput", "secret");
-        Driver.Click("LoginPage/LoginView/LoginBtn");
-        Play.Until(() => Play.Active("LoginPage/SetNickNameView") && !Play.Active("LoginPage/LoginView"));
+        string user = Play.LoginToNickname();
         Driver.Type("LoginPage/SetNickNameView/nickName/nickNameInput", "Newbie");
         Driver.Click("LoginPage/SetNickNameView/ConfirmBtn");
         Play.Until(() => Play.Active("NewHeroPage") && PlayManager.instance.heroTabel.Count == 1);

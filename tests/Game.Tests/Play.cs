@@ -82,16 +82,23 @@ public static class Play
     /// <summary>A new account through the login view, its nickname set and its first hero taken.</summary>
     public static string LoginNew()
     {
-        string user = NewUser();
-        Driver.Type("LoginPage/LoginView/username/usernameInput", user);
-        Driver.Type("LoginPage/LoginView/password/passwordInput", "secret");
-        Driver.Click("LoginPage/LoginView/LoginBtn");
-        Until(() => PlayManager.instance.userId == user);
+        string user = LoginToNickname();
         Driver.Type("LoginPage/SetNickNameView/nickName/nickNameInput", "Nick" + user);
         Driver.Click("LoginPage/SetNickNameView/ConfirmBtn");
         Until(() => PlayManager.instance.heroTabel.Count > 0 && Active("NewHeroPage"));
         Driver.Click("NewHeroPage/Button");
         Reply();
+        return user;
+    }
+
+    /// <summary>A new account logged in through the login view, up to the nickname view.</summary>
+    public static string LoginToNickname()
+    {
+        string user = NewUser();
+        Driver.Type("LoginPage/LoginView/username/usernameInput", user);
+        Driver.Type("LoginPage/LoginView/password/passwordInput", "secret");
+        Driver.Click("LoginPage/LoginView/LoginBtn");
+        Until(() => Active("LoginPage/SetNickNameView") && !Active("LoginPage/LoginView"));
         return user;
     }
 
