@@ -130,7 +130,7 @@ public class SummonTests
         pm.addItem(501, 5000);
         Assert.Equal(999, pm.getItemCount(501));
         pm.addItem(102, 2);
-        Assert.Equal(0, pm.heroTabel.Count);
+        Assert.Empty(pm.heroTabel);
         Assert.Equal(102, pm.heroItems[0].itemNo);
         Assert.Equal(2, pm.heroItems[0].count);
         pm.costItem(203, 1000);
