@@ -199,8 +199,6 @@ namespace UnityEngine
         public Quaternion rotation = Quaternion.identity;
         public Vector3 localScale = new Vector3(1, 1, 1);
 
-        public Vector3 localPosition { get { return position; } set { position = value; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
@@ -322,8 +320,6 @@ namespace UnityEngine
         internal static int levelToLoad = -1;
         internal static float time;
         static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
-
-        public static IReadOnlyList<GameObject> Roots { get { return roots; } }
 
         /// <summary>Exceptions thrown by scripts' messages, timers and coroutines, as Unity's console lists them.</summary>
         public static List<string> Errors = new List<string>();

@@ -13,8 +13,6 @@ namespace UnityEngine
     {
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
-        public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
         public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
@@ -80,7 +78,6 @@ namespace UnityEngine
     {
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Min(float a, float b) { return Math.Min(a, b); }
-        public static float Max(float a, float b) { return Math.Max(a, b); }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
     }
 
@@ -88,7 +85,6 @@ namespace UnityEngine
     {
         static readonly System.Random rnd = new System.Random();
         public static int Range(int min, int max) { return max <= min ? min : rnd.Next(min, max); }
-        public static float Range(float min, float max) { return min + (float)rnd.NextDouble() * (max - min); }
     }
 
     public struct Color
@@ -234,8 +230,6 @@ namespace UnityEngine
             try { bytes = File.ReadAllBytes(path); }
             catch (Exception e) { error = e.Message; }
         }
-
-        public bool isDone { get { return true; } }
 
         public Texture2D texture
         {
@@ -383,7 +377,6 @@ namespace UnityEngine
         internal static List<string> labels = new List<string>();
         public static Color color = Color.white;
         public static GUISkin skin = new GUISkin();
-        public static IReadOnlyList<string> Labels { get { return labels; } }
 
         public static void Label(Rect position, string text) { if (!string.IsNullOrEmpty(text)) labels.Add(text); }
         public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }

@@ -173,10 +173,12 @@ public class AccountTests
     {
         Play.Start();
         Play.LoginNew();
-        Play.Account.tili = 17;
+        PlayManager.instance.tili = 0;
+        Play.Ui.findPages<TopMenu>().setTili();
         Play.Ui.handlerTiliTimer();
-        Play.Until(() => Play.Text("TopMenu/TiliPanel/Text") == "17/55");
-        Assert.Equal(17, PlayManager.instance.tili);
+        Play.Until(() => Play.Text("TopMenu/TiliPanel/Text") != "0/55");
+        Assert.Equal(Play.Account.tili + "/55", Play.Text("TopMenu/TiliPanel/Text"));
+        Assert.Equal(Play.Account.tiliTime, PlayManager.instance.tiliTime);
     }
 
     [Fact]
