@@ -1,5 +1,6 @@
 // The example host: builds the two scenes the game expects (the scenes themselves are not
-// written; pages and their children come from the engine stand-in's find-or-create rule).
+// written; pages and their children come from the engine stand-in's find-or-create rule, and
+// the host sets the starting state and the one binding the scene would hold).
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -27,6 +28,22 @@ public static class Scenes
         int chapters = csv.Split('\n').Skip(1).Where(l => l.Trim().Length > 0).Select(l => l.Split(',')[1]).Distinct().Count();
         Transform maps = canvas.transform.FindChild("MapPage").FindChild("ChapterPanel").FindChild("Maps");
         for (int i = 1; i <= chapters; i++) maps.FindChild("Map" + i);
+        // Only LoginPage's EnterGameView is on screen; each page and the sub-views below are shown by the code.
+        foreach (System.Type cls in typeof(UIManager).Assembly.GetTypes().Where(t => t.BaseType == typeof(BasePage)))
+            canvas.transform.FindChild(cls.Name).gameObject.SetActive(cls == typeof(LoginPage));
+        foreach (string path in new[] { "LoginPage/LoginView", "LoginPage/RegView", "LoginPage/SetNickNameView",
+            "LoginPage/ServerListView", "BagPage/SellView", "BagPage/UseForHeroView", "FragPage/SellView",
+            "HeroPage/HeroDetailPanel", "HeroPage/Panel" })
+            Child(canvas.transform, path).SetActive(false);
+        // The error box's button hides the panel (bound in the scene, not in the code).
+        Child(canvas.transform, "ErrorMsgPanel/ErrMsgBox/Button").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(
+            () => Child(canvas.transform, "ErrorMsgPanel").SetActive(false));
+    }
+
+    static GameObject Child(Transform t, string path)
+    {
+        foreach (string name in path.Split('/')) t = t.FindChild(name);
+        return t.gameObject;
     }
 
     static void BuildBattle()

@@ -26,8 +26,9 @@ public class AccountTests
             if (name.StartsWith("Item") || name.StartsWith("Hero") || name.StartsWith("Team") || name.StartsWith("Adventure") || name == "StringTableConfigDao")
                 Assert.True(rows > 0, name);
         }
-        Assert.True(Play.Active("LoginPage/LoginView/LoginBtn"));
         Assert.True(Play.Active("LoginPage/EnterGameView/startGame"));
+        foreach (string hidden in new[] { "LoginPage/LoginView", "MainScrollPage", "TopMenu", "BagPage", "ErrorMsgPanel" })
+            Assert.False(Play.Active(hidden), hidden);
         File.Delete(dir + "/YDATA/assets/configs/Hero.csv");
         Play.Start(dir);
         Assert.Equal(string.Empty, FirstLoad.gui_debug_txt);
@@ -68,9 +69,11 @@ public class AccountTests
     public void J2LogInShowsTheMainScreenOrTheErrors()
     {
         Play.Start();
+        Driver.Click("LoginPage/EnterGameView/startGame");
         Driver.Click("LoginPage/LoginView/LoginBtn");
         Assert.Equal("length <3", Play.ErrorText);
         Play.CloseError();
+        Assert.Null(Play.ErrorText);
         string user = Play.LoginNew();
         Assert.True(Play.Active("MainScrollPage/MainScrollContent/Call"));
         Assert.False(Play.Active("LoginPage"));
@@ -79,6 +82,7 @@ public class AccountTests
         Assert.Equal(Play.Account.tili + "/55", Play.Text("TopMenu/TiliPanel/Text"));
 
         Play.Start();
+        Driver.Click("LoginPage/EnterGameView/startGame");
         Driver.Type("LoginPage/LoginView/username/usernameInput", user);
         Driver.Type("LoginPage/LoginView/password/passwordInput", "wrong!");
         Driver.Click("LoginPage/LoginView/LoginBtn");
@@ -91,6 +95,7 @@ public class AccountTests
     public void J3RegisterMakesTheAccountAndCancelGoesBack()
     {
         Play.Start();
+        Driver.Click("LoginPage/EnterGameView/startGame");
         Driver.Click("LoginPage/LoginView/RegBtn");
         Assert.False(Play.Active("LoginPage/LoginView"));
         Driver.Click("LoginPage/RegView/reg_cancel");

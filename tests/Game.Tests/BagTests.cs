@@ -135,9 +135,9 @@ public class BagTests
     {
         Play.Start();
         Play.LoginNew();
-        ComposePage compose = Play.Page<ComposePage>();
-        compose.setPage(301);
-        compose.show();
+        Driver.Click("LeftMenu/Panel/Frag");
+        ClickItem("FragPage", "Sword Fragment");
+        Driver.Click("FragPage/DetailPanel/Btn1");
         Driver.Click("ComposePage/Panel/AddBtn");
         Driver.Click("ComposePage/Panel/AddBtn");
         Assert.Equal("2 / 2", Play.Text("ComposePage/Panel/ComposeNumText"));
@@ -153,16 +153,17 @@ public class BagTests
         Assert.Equal(49800, PlayManager.instance.getMoeny());
         Assert.Equal(49800, Play.Account.getMoeny());
         Assert.Equal(3, Play.Account.getItemCount(301));
-        compose.setPage(302);
-        compose.show();
+        Driver.Click("LeftMenu/Panel/Team");
+        Driver.Click("TeamPage/DetailPanel/EquipPanel/Equip3");
+        Assert.Equal("Compose Helm", Play.Text("ComposePage/Panel/Title"));
         Assert.Equal("Not enough to compose.", Play.Text("ComposePage/Panel/Btn/Text"));
         Assert.Equal("0 / 0", Play.Text("ComposePage/Panel/ComposeNumText"));
         Driver.Click("ComposePage/Panel/MaxBtn");
         Assert.Equal("-", Play.Text("ComposePage/Panel/CostNumText"));
         Driver.Click("ComposePage/Panel/Btn");
         Play.Frames(3);
-        Assert.Equal(1, PlayManager.instance.getItemCount(302));
-        Assert.Equal(1, Play.Account.getItemCount(302));
+        Assert.Equal(0, PlayManager.instance.getItemCount(303));
+        Assert.Equal(0, Play.Account.getItemCount(303));
     }
 
     [Fact]

@@ -133,7 +133,6 @@ public class HeroTests
         Assert.True(Play.Active("DropPage"));
         Assert.Equal("Archer Soul", Play.Text("DropPage/Panel/HeroName"));
         Assert.NotNull(Driver.Find("DropPage/Panel/HeroIcon").GetComponent<Image>().sprite);
-        Play.Page<DropPage>().close();
         ClickHero("Knight");
         Driver.Click(Main + "/GetSoulBtn");
         Assert.Equal("Knight Soul", Play.Text("DropPage/Panel/HeroName"));

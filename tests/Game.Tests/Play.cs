@@ -95,6 +95,7 @@ public static class Play
     public static string LoginToNickname()
     {
         string user = NewUser();
+        if (Active("LoginPage/EnterGameView")) Driver.Click("LoginPage/EnterGameView/startGame");
         Driver.Type("LoginPage/LoginView/username/usernameInput", user);
         Driver.Type("LoginPage/LoginView/password/passwordInput", "secret");
         Driver.Click("LoginPage/LoginView/LoginBtn");
@@ -106,5 +107,5 @@ public static class Play
 
     public static string ErrorText { get { return Active("ErrorMsgPanel") ? Text("ErrorMsgPanel/ErrMsgBox/MsgText") : null; } }
 
-    public static void CloseError() { Ui.findPages<ErrorMsgPanel>().close(); }
+    public static void CloseError() { Driver.Click("ErrorMsgPanel/ErrMsgBox/Button"); }
 }
