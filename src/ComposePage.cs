@@ -242,6 +242,8 @@ public class ComposePage : BasePage
             {
                 PlayManager.instance.costItem(extraNo[i], extraNum[i]);
             }
+            TopMenu menu = this.uiManager.findPages<TopMenu>();
+            menu.setMoneyAndDimonds();
 
             FragPage fragPage = uiManager.findPages<FragPage>();
 

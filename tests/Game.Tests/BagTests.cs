@@ -152,6 +152,7 @@ public class BagTests
         Assert.Equal(2, PlayManager.instance.getItemCount(501));
         Assert.Equal(49800, PlayManager.instance.getMoeny());
         Assert.Equal(49800, Play.Account.getMoeny());
+        Assert.Equal("49800", Play.Text("TopMenu/MoneyPanel/Text"));
         Assert.Equal(3, Play.Account.getItemCount(301));
         Driver.Click("LeftMenu/Panel/Team");
         Driver.Click("TeamPage/DetailPanel/EquipPanel/Equip3");
