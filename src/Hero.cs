@@ -743,8 +743,8 @@ public class Hero : PauseBehaviour
 
     public bool canAct()
     {
-        // Needs exactly 100 energy and at least one living enemy within the major skill's range.
-        if (nowEnegry == 100)
+        // Needs at least 100 energy and at least one living enemy within the major skill's range.
+        if (nowEnegry >= 100)
         {
             for (int i = 0; i < t.heros.Count; i++)
             {

@@ -244,9 +244,11 @@ namespace UnityEngine
 
         public void LookAt(Vector3 target)
         {
+            // Points the forward axis at the target: yaw about y, then pitch (world up stays up).
             Vector3 d = target - position;
-            if (d.x == 0 && d.z == 0) return;
-            rotation = Quaternion.Euler(0, (float)(Math.Atan2(d.x, d.z) * 180 / Math.PI), 0);
+            if (d.x == 0 && d.y == 0 && d.z == 0) return;
+            double pitch = -Math.Atan2(d.y, Math.Sqrt(d.x * d.x + d.z * d.z)) * 180 / Math.PI;
+            rotation = Quaternion.Euler((float)pitch, (float)(Math.Atan2(d.x, d.z) * 180 / Math.PI), 0);
         }
 
         public void Translate(Vector3 v) { position = position + rotation * v; }

@@ -67,7 +67,9 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public float value;
+        float v;
+        // Unity's default range is 0..1, and the value is held within it.
+        public float value { get { return v; } set { v = Mathf.Clamp(value, 0, 1); } }
     }
 }
 

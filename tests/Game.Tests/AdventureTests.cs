@@ -81,7 +81,7 @@ public class AdventureTests
         Assert.Equal("6", Play.Text(Task + "/tili"));
         Assert.Equal("0 / 10", Play.Text(Task + "/leaveText"));
         Assert.Equal("lv.1", Play.Text(Task + "/EnmeyPanel/HeroIconPref(Clone)/Text"));
-        Assert.Equal(3, Driver.Find(Task + "/DropPanel").transform.childCount);
+        Assert.Equal(4, Driver.Find(Task + "/DropPanel").transform.childCount);
         Assert.False(Play.Active(Task + "/Panel"));
         Star(1, 3);
         Play.Page<AdventurePage>().setAdventurePage(1);
@@ -124,6 +124,13 @@ public class AdventureTests
         Play.Until(() => TestCreate.instance != null && TestCreate.instance.heros.Count == 2);
         Assert.Equal(0, TestCreate.instance.heros[0].camp);
         Assert.Equal(1, TestCreate.instance.heros[1].camp);
+
+        Play.Start();
+        Play.LoginNew();
+        GoFight(1, 1, 0);
+        Play.Until(() => TestCreate.instance != null && TestCreate.instance.heros.Count == 2);
+        Assert.Equal(8, TestCreate.instance.heros[0].heroConfig.heroNo);
+        Assert.Equal("8", PlayManager.instance.heros);
     }
 
     [Fact]
@@ -136,14 +143,25 @@ public class AdventureTests
         Play.Until(() => TestCreate.instance.heros.Count == 2);
         Assert.False(Play.Active("Main Camera/Canvas/loadBar"));
         Assert.Equal(1f, CameraControll.instance.loadBar.value);
-        Hero knight = TestCreate.instance.heros[0];
+        Hero knight = TestCreate.instance.heros[0], slime = TestCreate.instance.heros[1];
         Vector3 start = knight.transform.position;
         Play.Until(() => knight.transform.position != start);
-        Play.Until(() => { knight.nowEnegry = 100; return knight.canAct(); });
+        Play.Until(() => knight.canAct(), 20000);
+        knight.nowEnegry++;
+        Assert.True(knight.canAct());
+        Slider bar = Driver.Find("Main Camera/Canvas/SkillBtns/Skill0/Slider").GetComponent<Slider>();
+        Assert.Equal(1f, bar.value);
+        Vector3 near = slime.transform.position;
+        slime.transform.position = near + new Vector3(0, 0, 30);
+        Assert.False(knight.canAct());
+        slime.transform.position = near;
+        int hp = slime.hp;
         Driver.Call("Main Camera", "actSkill", 0);
         Assert.Equal(0, knight.nowEnegry);
+        Assert.Equal(0f, bar.value);
         Assert.True(knight.nowSkill.isMajor);
         Assert.True(CameraControll.s_maskCamera.activeInHierarchy);
+        Play.Until(() => slime.hp < hp);
         Assert.Equal("win", Outcome());
         Assert.Equal("Forest Edge", Play.Text(Result + "/Win/Title"));
         Assert.Equal(3, Driver.Find(Result + "/Win/StarList").transform.childCount);
@@ -165,12 +183,15 @@ public class AdventureTests
         PlayManager.instance.exp = Play.Account.exp = 200;
         GoFight(2, 4, 3);
         HashSet<string> cast = new HashSet<string>();
+        bool shipHit = false;
         Play.Until(() =>
         {
             foreach (Skill s in TestCreate.instance.skills) if (s != null) cast.Add(s.GetType().Name);
+            shipHit |= TestCreate.instance.skills.Any(s => s is YouLingChuan && s.hits.Any(h => h.camp == 1 && h.hp < h.maxHp));
             return Play.Active(Result + "/Fail");
         }, 20000);
         Assert.Equal(new[] { "GenZongDan", "Hit", "YouLingChuan" }, cast.OrderBy(n => n).ToArray());
+        Assert.True(shipHit);
         Assert.Equal("Dragon Den", Play.Text(Result + "/Fail/Title"));
         Assert.False(Play.Account.adventureTabel.Contains(4));
         Assert.Empty(Engine.Errors);
@@ -182,24 +203,26 @@ public class AdventureTests
         Play.Start();
         Play.LoginNew();
         Driver.Click("LeftMenu/Panel/Bag");
-        GoFight(1, 1, 1);
-        Assert.Equal("win", Outcome());
-        int[] items = Play.Account.dropItems;
-        Driver.Click(Result + "/BackBtn");
-        Play.Until(() => Play.Active("Canvas") && Play.Page<TopMenu>() != null);
-        Play.Frames(2);
+        int[] items;
+        int battles = 0;
+        do
+        {
+            Assert.True(battles++ < 12, "the server never dropped the hero");
+            PlayManager.instance.tili = Play.Account.tili = 55;
+            GoFight(1, 1, battles == 1 ? 1 : 0);
+            Assert.Equal("win", Outcome());
+            items = Play.Account.dropItems;
+            Driver.Click(Result + "/BackBtn");
+            Play.Until(() => Play.Active("Canvas") && Play.Page<TopMenu>() != null);
+            Play.Frames(2);
+        } while (!items.Contains(108));
         Assert.True(Play.Active("MainScrollPage/MainScrollContent/Call"));
         Assert.False(Play.Active("LoginPage"));
-        foreach (int item in items) Assert.Equal(Play.Account.getItemCount(item), PlayManager.instance.getItemCount(item));
+        foreach (int item in items.Where(i => i != 108)) Assert.Equal(Play.Account.getItemCount(item), PlayManager.instance.getItemCount(item));
         Assert.Equal(Play.Account.getMoeny().ToString(), Play.Text("TopMenu/MoneyPanel/Text"));
         Assert.Equal(Play.Account.tili + "/55", Play.Text("TopMenu/TiliPanel/Text"));
-        PlayManager.instance.heroItems.Add(new ItemInfo { itemNo = 103, count = 1 });
-        GoFight(1, 1, 0);
-        Assert.Equal("win", Outcome());
-        Driver.Click(Result + "/BackBtn");
-        Play.Until(() => Play.Active("Canvas") && Play.Active("NewHeroPage"));
-        Assert.Equal("Mage", Play.Text("NewHeroPage/HeroImg/HeroName"));
-        Assert.True(PlayManager.instance.heroTabel.Contains(3));
+        Assert.Equal("Rogue", Play.Text("NewHeroPage/HeroImg/HeroName"));
+        Assert.True(PlayManager.instance.heroTabel.Contains(8) && Play.Account.heroTabel.Contains(8));
     }
 
     [Fact]

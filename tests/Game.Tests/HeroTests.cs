@@ -33,11 +33,11 @@ public class HeroTests
         Play.Start();
         Play.LoginNew();
         Driver.Click("LeftMenu/Panel/Hero");
-        Assert.Equal(new[] { "Mage", "Paladin", "Knight", "Archer" }, Names());
+        Assert.Equal(new[] { "Mage", "Paladin", "Knight", "Archer", "Rogue" }, Names());
         Assert.Equal("0/10", Play.Text(List + "/HeroBtnItemPref(Clone)[3]/Info"));
         Assert.Equal(0.38f, Driver.Find(List + "/HeroBtnItemPref(Clone)[3]").GetComponent<Image>().color.a);
         Driver.Click("HeroPage/HeroListPanel/TypeSel/front");
-        Assert.Equal(new[] { "Paladin", "Knight" }, Names());
+        Assert.Equal(new[] { "Paladin", "Knight", "Rogue" }, Names());
         Driver.Click("HeroPage/HeroListPanel/TypeSel/mid");
         Assert.Equal(new[] { "Archer" }, Names());
         Driver.Click("HeroPage/HeroListPanel/TypeSel/back");
@@ -147,8 +147,8 @@ public class HeroTests
         Assert.Equal(0, HeroPage.getSkillFight(new HeroSkillJson { Level = 0 }));
         Assert.Equal(12, HeroPage.getSkillFight(new HeroSkillJson { Level = 3 }));
         NewHeroPage.addNewHero(1);
-        // rank 1 {hp 100, atk 10} + level 1 {hp 360, atk 48} + star 1 {hp 50, atk 10}, atkspd 1; skills 2 + 2.
-        Assert.Equal((int)(68 / 1f * 510 / 100f) + 4, HeroPage.getHeroFight(1));
+        // rank 1 {hp 100, atk 10} + level 1 {hp 60, atk 150} + star 1 {hp 40, atk 40}, atkspd 1; skills 2 + 2.
+        Assert.Equal((int)(200 / 1f * 200 / 100f) + 4, HeroPage.getHeroFight(1));
         HeroPage page = Play.Page<HeroPage>();
         HeroConfigDao heroes = UIManager.findConfigDao<HeroConfigDao>();
         Assert.Equal(1, page.getHeroPR(heroes.findByNo(1)));
@@ -167,16 +167,16 @@ public class HeroTests
         PlayManager pm = PlayManager.instance;
         NewHeroPage.addNewHero(2);
         FightInfoJson bare = pm.getHeroFightInfo(2);
-        Assert.Equal(100 + 360 + 50, bare.hp);
+        Assert.Equal(100 + 60 + 40, bare.hp);
         Assert.Equal(1, bare.atkspd);
         pm.equipInfo = "{\"list\":[1,3]}";
         pm.rank = 2;
         FightInfoJson worn = pm.getHeroFightInfo(2);
-        Assert.Equal(200 + 20 + 60 + 360 + 50, worn.hp);
+        Assert.Equal(200 + 20 + 60 + 60 + 40, worn.hp);
         Assert.Equal(0.05, worn.atkPer, 6);
         ((HeroInfo)pm.heroTabel[2]).heroExp = 250;
         ((HeroInfo)pm.heroTabel[2]).heroStar = 3;
-        Assert.Equal(200 + 80 + 480 + 150, pm.getHeroFightInfo(2).hp);
+        Assert.Equal(200 + 80 + 80 + 120, pm.getHeroFightInfo(2).hp);
     }
 
     [Fact]

@@ -106,15 +106,14 @@ public class KernelTests
     public void J29NavTestTurnsAndMovesTowardItsTarget()
     {
         GameObject target = new GameObject("target");
-        target.transform.position = new Vector3(10, 0, 0);
+        target.transform.position = new Vector3(6, -2, 3);
         GameObject go = new GameObject("nav");
         NavTest nav = go.AddComponent<NavTest>();
         nav.target = target;
-        float before = Vector3.Distance(go.transform.position, target.transform.position);
-        for (int i = 0; i < 60; i++) Engine.Frame(1f / 30);
+        for (int i = 0; i < 30 * 20; i++) Engine.Frame(1f / 30);
         Vector3 p = go.transform.position;
-        Assert.True(p.x > 1f && Math.Abs(p.z) < 0.01f);
-        Assert.True(Vector3.Distance(p, target.transform.position) < before - 1f);
+        Assert.True(Vector3.Distance(p, target.transform.position) < 0.5f, p.ToString());
+        Assert.True(p.y < -1.5f, p.ToString());
         UnityEngine.Object.Destroy(go);
         UnityEngine.Object.Destroy(target);
         Engine.Frame(0);
