@@ -141,18 +141,29 @@ public class AStar
                     minPoint.childrens[i].h = getH(minPoint.childrens[i].x, minPoint.childrens[i].y, endX, endY);
                     if (minPoint.childrens[i].x == minPoint.x || minPoint.childrens[i].y == minPoint.y)
                     {
-                        // g holds only the single step cost from the father (1 straight, 1.4
-                        // diagonal), not the total from the start.
-                        minPoint.childrens[i].g = 1f;
+                        // g is the father's cost from the start plus this step (1 straight, 1.4
+                        // diagonal).
+                        minPoint.childrens[i].g = minPoint.g + 1f;
                     }
                     else
                     {
-                        minPoint.childrens[i].g = 1.4f;
+                        minPoint.childrens[i].g = minPoint.g + 1.4f;
                     }
                     minPoint.childrens[i].f = minPoint.childrens[i].g + minPoint.childrens[i].h;
                     minPoint.childrens[i].father = (minPoint);
                     openList.Add(minPoint.childrens[i]);
 
+                }
+                else if (openList.Contains(minPoint.childrens[i]))
+                {
+                    // A cheaper way to a cell that is already open takes its cost and father.
+                    float g = minPoint.g + (minPoint.childrens[i].x == minPoint.x || minPoint.childrens[i].y == minPoint.y ? 1f : 1.4f);
+                    if (g < minPoint.childrens[i].g)
+                    {
+                        minPoint.childrens[i].g = g;
+                        minPoint.childrens[i].f = g + minPoint.childrens[i].h;
+                        minPoint.childrens[i].father = (minPoint);
+                    }
                 }
             }
 

@@ -66,7 +66,8 @@ public class BasePage {
             if (parent == null) {
                 return null;
             }
-            parent = parent.transform.FindChild(keys[i]).gameObject;
+            Transform child = parent.transform.FindChild(keys[i]);
+            parent = child == null ? null : child.gameObject;
         }
         return parent;
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using System.Globalization;
 
 /// <summary>
 /// Evaluates a small condition language against an object's public instance fields, for example
@@ -219,9 +220,9 @@ public class CQLParse
 			    // Strings support only != and =. Any other operator falls through to the "calc
 			    // error" throw.
 			    if (type == 1) {
-				    return !s_field_val.Equals(s_value);
+				    return !String.Equals(s_field_val, s_value);
 			    } else if (type == 4) {
-				    return s_field_val.Equals(s_value);
+				    return String.Equals(s_field_val, s_value);
 			    }
 		    }
 
@@ -308,13 +309,13 @@ public class CQLParse
             {
 				    return 0d;
 			    }
-			    return double.Parse(val);
+			    return double.Parse(val, CultureInfo.InvariantCulture);
 		    } else if ("System.Single".Equals(type.FullName)) {
             if (val == null || string.Empty.Equals(val))
             {
 				    return 0f;
 			    }
-			    return Single.Parse(val);
+			    return Single.Parse(val, CultureInfo.InvariantCulture);
 		    }
 		    throw new Exception("getVal error");
 	    }

@@ -197,7 +197,7 @@ public class LoseHp : Effect{
 			effectDestory();
 			return;
 		}
-		if(arg.Resource!=null && !string.Empty.Equals(arg.Resource)){
+		if(obj==null && arg.Resource!=null && !string.Empty.Equals(arg.Resource)){
 			obj = TestCreate.instance.loadByPath(arg.Resource);
 			obj.SetActive(false);
 		}
@@ -224,7 +224,7 @@ public class LoseHp : Effect{
 			// a random value in [120,165), since the int Range excludes its max. That is scaled by
 			// skillLevel/2 (level 1 halves it, level 2 keeps it), then by 1.2 if major, and
 			// floored at 1.
-			float ratio = float.Parse(arg.hurt);
+			float ratio = float.Parse(arg.hurt, System.Globalization.CultureInfo.InvariantCulture);
 			int hurt = (int)(owner.atk * ratio);
 			hurt = Random.Range((int)(hurt * 0.8f),(int)(hurt*1.1f));
 			hurt = (int)(hurt*(skillLevel/2f));

@@ -22,7 +22,7 @@ public class FirstLoad : MonoBehaviour {
     }
 
     public void checkNeedLoad() {
-        if (Directory.Exists(getPersistentDataPathByName(DIR_NAME))) {
+        if (File.Exists(getPersistentDataPathByName(DIR_NAME + "/loaded"))) {
             base.CancelInvoke();
             UIManager uiManager = base.GetComponent<UIManager>();
             uiManager.UIManagerStar();
@@ -54,7 +54,7 @@ public class FirstLoad : MonoBehaviour {
         foreach (FileInfo fi in sourDirInfo.GetFiles())
         {
             
-            File.Copy(fi.FullName, desDir + "/" + fi.Name);
+            File.Copy(fi.FullName, desDir + "/" + fi.Name, true);
         }
 
         foreach (DirectoryInfo di in sourDirInfo.GetDirectories())
@@ -76,6 +76,8 @@ public class FirstLoad : MonoBehaviour {
     }
 
     public void firstLoadOver() {
+        //拷贝完成的标记, 中途退出的下次重新拷贝
+        File.WriteAllText(getPersistentDataPathByName(DIR_NAME + "/loaded"), string.Empty);
         UIManager uiManager = base.GetComponent<UIManager>();
         uiManager.UIManagerStar();
     }

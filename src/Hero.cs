@@ -240,6 +240,7 @@ public class Hero : PauseBehaviour
             if (showLabel.nowY >= showLabel.maxY)
             {
                 showLabels.Remove(showLabel);
+                i--;
             }
         }
 
@@ -341,8 +342,8 @@ public class Hero : PauseBehaviour
             string[] orderB = heroConfig.orderB.Split(',');
             HeroSkillJson info = null;
             // Entries with no matching skill or a level-0 skill are skipped, so drawing continues
-            // until one resolves.
-            while (info == null)
+            // until one resolves, or ends with no skill after a full round of both lists.
+            for (int n = 0; info == null && n < orderA.Length + orderB.Length; n++)
             {
                 int rand = 0;
                 if (skillIndx < orderA.Length)
@@ -360,7 +361,7 @@ public class Hero : PauseBehaviour
                 }
                 info = findBySkillNo(rand);
             }
-            nowSkill = Skill.createSkill(info.SkillNo, info.Level, false, this);
+            nowSkill = info == null ? null : Skill.createSkill(info.SkillNo, info.Level, false, this);
         }
     }
 
@@ -564,9 +565,9 @@ public class Hero : PauseBehaviour
         GameObject[] returnObjs = FindObjectsOfType<GameObject>();
         for (int i = 0; i < returnObjs.Length; i++)
         {
-            if (this.gameObject != this.gameObject)
+            if (returnObjs[i] != this.gameObject)
             {
-                Destroy(this.gameObject);
+                Destroy(returnObjs[i]);
             }
         }
 

@@ -609,7 +609,7 @@ public class HeroPage : BasePage {
 
         int atk = (int)(fightInfo.atk * (1 + fightInfo.atkPer));
         int hp = (int)(fightInfo.hp * (1 + fightInfo.hpPer));
-        float atkSpd = (float)(fightInfo.atkspd * (1 + fightInfo.atkspdPer));
+        float atkSpd = (float)(fightInfo.atkspd * (1 - fightInfo.atkspdPer));
         // The division is done in float and truncated once at the end.
         int heroFight =  (int)((atk / atkSpd) * hp / 100f);
 

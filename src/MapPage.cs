@@ -145,14 +145,14 @@ public class MapPage : BasePage
     {
 
 
-        for (int i = 0; i < page.transform.childCount; i++)
+        for (int i = 0; i < maps.transform.childCount; i++)
         {
-            GameObject go = page.transform.GetChild(i).gameObject;
+            GameObject go = maps.transform.GetChild(i).gameObject;
             go.SetActive(false);
 
         }
 
-        findChild("Map" + indx).SetActive(true);
+        findChild("ChapterPanel", "Maps", "Map" + indx).SetActive(true);
 
         HistoryInfo historyInfo = pageHistory[pageHistory.Count - 1];
         MapPageInfo mapPageInfo = (MapPageInfo)historyInfo.info;

@@ -15,7 +15,7 @@ public class NavTest : MonoBehaviour
         //最大45度加上弹道的2度
         float a = Mathf.Min(1, Vector3.Distance(transform.position, lookDir)) * 45;
         transform.rotation = transform.rotation * Quaternion.Euler(Mathf.Clamp(-a, -42, 42), 0f, 0f);
-        // Moves forward 1 unit per second.
-        transform.Translate(Vector3.forward * Time.deltaTime);
+        // Moves forward speed units per second.
+        transform.Translate(Vector3.forward * speed * Time.deltaTime);
     }
 }

@@ -175,6 +175,11 @@ public class NetManager
                     {
                         removeMst.Add(recvMsg);
                     }
+                    //没有处理者也不在等待中的回复
+                    else if (msgCallBack == null && !waitForMsgs.Exists(w => recvMsg.replyId == w.MsgId && recvMsg.replyTimeTick == w.TimeTick))
+                    {
+                        removeMst.Add(recvMsg);
+                    }
                 }
                 for (int i = 0; i < removeMst.Count; i++)
                 {
@@ -203,6 +208,8 @@ public class NetManager
 					socket.SetSocketOption(SocketOptionLevel.Socket,SocketOptionName.ReceiveTimeout, SOCKET_TIME_OUT);
 					//设置发送延时
 					socket.SetSocketOption(SocketOptionLevel.Socket,SocketOptionName.SendTimeout, SOCKET_TIME_OUT);
+                    //新连接不带上次断开时的半包
+                    recvBuffer = new RecvBuffer();
                     socket.Connect(ip);
                     connectEvent.Set();
                     sendOver.Set();

@@ -35,6 +35,8 @@ public class PauseBehaviour : MonoBehaviour
 		if(isPause){
 			return;
 		}
+		// This frame's own list: a cancel that an action makes clears only the field.
+		List<InvokeInfo> removes = new List<InvokeInfo>();
 		for(int i=0;i<invokes.Count;i++){
 			InvokeInfo info = invokes[i];
 			info.leaveTime -= Time.deltaTime;
@@ -42,9 +44,13 @@ public class PauseBehaviour : MonoBehaviour
 				removes.Add(info);
 			}
 		}
-		// Actions run after the scan. Actions added while they run start counting next frame.
+		// Actions run after the scan. Actions added while they run start counting next frame, and
+		// one that an earlier action cancelled does not run.
 		for(int i=0;i<removes.Count;i++){
 			InvokeInfo info = removes[i];
+			if(!invokes.Contains(info)){
+				continue;
+			}
 			info.doFunc();
 			invokes.Remove(info);
 		}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Globalization;
 public class Skill : PauseBehaviour
 {
 	public Hero owner;	//拥有者
@@ -43,10 +44,10 @@ public class Skill : PauseBehaviour
 				fs[index].SetValue(i , int.Parse(datas[c++]));
 			}
 			if(fs[index].FieldType.Equals(typeof(float))){
-				fs[index].SetValue(i , float.Parse(datas[c++]));
+				fs[index].SetValue(i , float.Parse(datas[c++], CultureInfo.InvariantCulture));
 			}
 			if(fs[index].FieldType.Equals(typeof(Vector3))){
-				Vector3 v = new Vector3(float.Parse(datas[c++]),float.Parse(datas[c++]),float.Parse(datas[c++]));
+				Vector3 v = new Vector3(float.Parse(datas[c++], CultureInfo.InvariantCulture),float.Parse(datas[c++], CultureInfo.InvariantCulture),float.Parse(datas[c++], CultureInfo.InvariantCulture));
 				fs[index].SetValue(i,v);
 			}
 			if(fs[index].FieldType.Equals(typeof(string))){
@@ -64,7 +65,7 @@ public class Skill : PauseBehaviour
 				int length = (int)fs[index-1].GetValue(i);
 				float[] arr = new float[length];
 				for(int jj=0;jj<length;jj++){
-					arr[jj] = float.Parse(datas[c++]);
+					arr[jj] = float.Parse(datas[c++], CultureInfo.InvariantCulture);
 				}
 				fs[index].SetValue(i,arr);
 			}

@@ -236,7 +236,10 @@ public class TestCreate : MonoBehaviour
             // The bundle is null if the path was never collected or its download failed.
             AssetBundle bundle = (AssetBundle)asserts[path];
             if (bundle == null)
+            {
                 Debug.Log(path);
+                return null;
+            }
             // Only UnityException is caught here. Other exceptions reach the caller.
             GameObject obj = (GameObject)Instantiate(bundle.mainAsset);
             setGameObjectLayer(obj, "Default");
@@ -272,6 +275,7 @@ public class TestCreate : MonoBehaviour
             }
             // Stored even after an error, so the slot can stay null.
             asserts[paths[i]] = www.assetBundle;
+            www.Dispose();
             // Progress fraction, for example 3 of 12 bundles gives 0.25.
             float loadPer = (float)(i + 1) / (float)paths.Count;
             CameraControll.instance.loadBar.value = loadPer;
@@ -362,9 +366,9 @@ public class TestCreate : MonoBehaviour
             }
             for (int i = 0; i < effects.Count; i++)
             {
-                if (effects[i].gameObject != null)
+                if (effects[i] != null)
                 {
-                    Destroy(effects[i]);
+                    Destroy(effects[i].gameObject);
                 }
             }
             // Stars: no survivors gives 0 (loss), all survivors give 3, anything in between gives
@@ -986,7 +990,7 @@ public class TestCreate : MonoBehaviour
     }
 
     /// <summary>
-    /// Any exception is swallowed, so a failing hero is simply absent from heros.
+    /// Any exception is written to err, as the other failures are, and the hero is absent from heros.
     /// </summary>
     void addHero(float x, float y, float z, int camp, int id,int monsterNo)
     {
@@ -1036,8 +1040,9 @@ public class TestCreate : MonoBehaviour
             hero.list_id = heros.Count;
             heros.Add(hero);
         }
-        catch (Exception)
+        catch (Exception e)
         {
+            err += ("addHero id = " + id + " " + e.Message + "\r\n");
         }
     }
 

@@ -251,6 +251,8 @@ namespace UnityEngine
                 return new AssetBundle { name = n, mainAsset = new GameObject(n, false) };
             }
         }
+
+        public void Dispose() { bytes = null; }
     }
 
     public class Camera : Behaviour

@@ -33,6 +33,12 @@ public class AccountTests
         Play.Start(dir);
         Assert.Equal(string.Empty, FirstLoad.gui_debug_txt);
         Assert.False(File.Exists(dir + "/YDATA/assets/configs/Hero.csv"));
+        string cut = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(cut + "/YDATA/assets/configs");
+        File.Copy(Play.Src + "/StreamingAssets/configs/Item.csv", cut + "/YDATA/assets/configs/Item.csv");
+        Play.Start(cut);
+        Assert.Equal("first load ..\r\n", FirstLoad.gui_debug_txt);
+        Assert.True(File.Exists(cut + "/YDATA/assets/configs/Hero.csv"));
     }
 
     [Fact]
@@ -52,6 +58,9 @@ public class AccountTests
         Assert.Equal(1, heroExp.findByExp(2, 99).level);
         Assert.Equal(2, heroExp.findByExp(2, 100).level);
         Assert.Null(heroExp.findByExp(99, 0));
+        HeroSkillConfigDao skills = UIManager.findConfigDao<HeroSkillConfigDao>();
+        Assert.Equal(2, skills.findUnLock(1, 2).Count);
+        Assert.Equal(3, skills.findUnLock(1, 3).Count);
         ItemConfigDao items = UIManager.findConfigDao<ItemConfigDao>();
         Assert.Equal(201, items.findByRealNo(1, 1).itemNo);
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
@@ -178,6 +187,12 @@ public class AccountTests
     {
         Play.Start();
         Play.LoginNew();
+        Play.Until(() => NetManager.beConfrimMsg.Count == 0);
+        byte[] frame = Message.msg2Bytes(Message.newMsg(new object[] { 10004, 1L, "u", 0, 0L, 0, 1, 1L }));
+        NetManager.recvBuffer.addData(frame, 0, frame.Length / 2);
+        System.Net.Sockets.Socket dropped = NetManager.socket;
+        dropped.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+        Play.Until(() => NetManager.socket != null && NetManager.socket != dropped && NetManager.socket.Connected);
         PlayManager.instance.tili = 0;
         Play.Ui.findPages<TopMenu>().setTili();
         Play.Ui.handlerTiliTimer();

@@ -265,6 +265,13 @@ public class AdventureTests
         }
         Assert.Contains(path, p => p / 10 == 3);
         Assert.Equal(new[] { 0, 1 }, AStar.findPath(new int[19 * 10], 19, 10, 0, 0, 1, 0));
+        Func<int[], double> cost = p => Enumerable.Range(1, p.Length - 1).Sum(i => p[i] % 10 == p[i - 1] % 10 || p[i] / 10 == p[i - 1] / 10 ? 1 : 1.4);
+        int[] wall = new int[19 * 10];
+        for (int y = 2; y <= 12; y++) wall[y * 10 + 4] = 1;
+        Assert.Equal(14.4, cost(AStar.findPath(wall, 19, 10, 1, 7, 7, 7)), 3);
+        int[] rocks = new int[19 * 10];
+        rocks[98] = rocks[146] = rocks[147] = 1;
+        Assert.Equal(10.6, cost(AStar.findPath(rocks, 19, 10, 8, 16, 4, 7)), 3);
     }
 
     [Fact]
@@ -289,8 +296,13 @@ public class AdventureTests
                 h.hp = hp;
                 t.heros.Add(h);
             }
+            GameObject eff = new GameObject("eff");
+            t.effects.Add(eff.AddComponent<LoseHp>());
+            t.effects.Add(null);
             t.End();
             stars[k] = t.curStar;
+            Engine.Frame(0);
+            Assert.True(eff == null);
         }
         Assert.Equal(new[] { 0, 2, 3 }, stars);
         TestCreate d = TestCreate.instance;

@@ -24,6 +24,8 @@ public class KernelTests
         Assert.Null(back.data[10]);
         Assert.True((bool)back.data[11]);
         Assert.Throws<ArgumentOutOfRangeException>(() => Message.byte2Msg(new byte[] { 200, 0, 0, 0, 1 }));
+        byte[] other = Message.msg2Bytes(Message.newMsg(new object[] { 10004, 1L, "u", 0, 0L, 0, new List<int> { 1 } }));
+        Assert.Throws<System.Runtime.Serialization.SerializationException>(() => Message.byte2Msg(other));
     }
 
     [Fact]
@@ -59,6 +61,19 @@ public class KernelTests
         Assert.True(CQLParse.parse("(level = 1 or level = 5) and (rate > 1 and rate < 2)", r));
         Assert.False(CQLParse.parse("(level = 1 or level = 2) and rate > 1", r));
         Assert.True(CQLParse.parse("LEVEL = 5", r));
+        Row unnamed = new Row { level = 5 };
+        Assert.False(CQLParse.parse("name = abc", unnamed));
+        Assert.True(CQLParse.parse("name != abc", unnamed));
+        System.Globalization.CultureInfo old = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
+        System.Globalization.CultureInfo.CurrentCulture = comma;
+        try
+        {
+            Assert.True(CQLParse.parse("rate > 1.4 and rate < 1.6", r));
+        }
+        finally { System.Globalization.CultureInfo.CurrentCulture = old; }
     }
 
     [Fact]
@@ -67,7 +82,8 @@ public class KernelTests
         string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir + "/YDATA/assets/configs");
         File.WriteAllText(dir + "/YDATA/assets/configs/StringTable.csv",
-            "name,value\r\nhello,\"a, \"\"b\"\"\"\r\nbad\nplain,text\n");
+            "name,value\r\nhello,\"a, \"\"b\"\"\"\r\nbad\nextra,a,b\nplain,text\n");
+        File.WriteAllText(dir + "/YDATA/assets/configs/Sign.csv", "month,day,itemNo,num,vip,numPer\n3,1,201,5,0,1.5\n4,1,202,6,0,2\n");
         string old = Application.persistentDataPath;
         Application.persistentDataPath = dir;
         try
@@ -78,6 +94,8 @@ public class KernelTests
             Assert.Equal("text", dao.findByName("plain").value);
             Assert.Null(dao.findByName("bad"));
             Assert.Null(dao.findByName("name"));
+            Assert.Null(dao.findByName("extra"));
+            Assert.Equal(202, Assert.Single(new com.seltavio.bus.sign.SignConfigDao().query("month = 4")).itemNo);
         }
         finally { Application.persistentDataPath = old; }
     }
@@ -98,6 +116,12 @@ public class KernelTests
         p.isPause = false;
         p.behaviour();
         Assert.Equal(1, fired);
+        Assert.Empty(p.invokes);
+        p.addPauseInvoke(() => p.cancelPauseInvoke("later"), "a", 0.5f);
+        p.addPauseInvoke(() => fired++, "b", 0.5f);
+        p.addPauseInvoke(() => fired += 10, "later", 5f);
+        p.behaviour();
+        Assert.Equal(2, fired);
         Assert.Empty(p.invokes);
         UnityEngine.Object.Destroy(go);
     }

@@ -125,7 +125,9 @@ namespace com.seltavio.kernel
 								data = data.Substring(1,data.Length-2);
 								data = data.Replace("\"\"", "\"");
 							}
-							dataStrs[commaNum++] = data;
+							if (commaNum < fs.Length)
+								dataStrs[commaNum] = data;
+							commaNum++;
 							lastPosition = j + 1;
 						}
 					}

@@ -143,8 +143,12 @@ namespace com.seltavio.kernel {
     {
         public override Type BindToType(string assemblyName, string typeName)
         {
+            // Only Message is named on the wire: its data holds primitives, strings and their
+            // arrays, which need no binding. Any other type is refused, not loaded.
             System.Reflection.Assembly ass = System.Reflection.Assembly.GetExecutingAssembly();
-            return ass.GetType(typeName);
+            if (typeof(Message).FullName.Equals(typeName))
+                return ass.GetType(typeName);
+            throw new System.Runtime.Serialization.SerializationException("type not allowed: " + typeName);
         }
     }
 }

@@ -17,9 +17,8 @@ namespace com.seltavio.kernel
         public static bool inSameDay(DateTime d1, DateTime d2)
         {
             long start = new DateTime(d1.Year, d1.Month, d1.Day, 00, 00, 00).Ticks;  // 当天开始时间
-            // The end time is 23:59:59 with whole seconds only, so a d2 in the last fraction of
-            // that second counts as a different day.
-            long end = new DateTime(d1.Year, d1.Month, d1.Day, 23, 59, 59).Ticks; // 当天结束时间
+            // The end time is the last tick of 23:59:59, so the whole final second counts.
+            long end = new DateTime(d1.Year, d1.Month, d1.Day, 23, 59, 59).Ticks + TimeSpan.TicksPerSecond - 1; // 当天结束时间
             return d2.Ticks >= start && d2.Ticks <= end;
         }
 
@@ -51,11 +50,12 @@ namespace com.seltavio.kernel
         public static int daySub(long t1, long t2)
         {
             DateTime d1 = new DateTime(t1);
-            // Removes the hour, minute and second but keeps milliseconds. The result is days since
-            // about midnight of t1.
+            // Removes the hour, minute, second and its fraction. The result is days since midnight
+            // of t1.
             d1 = d1.AddHours(-d1.Hour);
             d1 = d1.AddMinutes(-d1.Minute);
             d1 = d1.AddSeconds(-d1.Second);
+            d1 = d1.AddTicks(-(d1.Ticks % TimeSpan.TicksPerSecond));
             DateTime d2 = new DateTime(t2);
             return (d2 - d1).Days;
         }

@@ -9,10 +9,6 @@ namespace com.seltavio.bus.crypt
     {
     }
 
-    /// <summary>
-    /// The itemNo field is private. CQLParse reads only public fields, so it cannot filter on
-    /// itemNo.
-    /// </summary>
     public class CryptConfig
     {
         /// <summary>
@@ -53,6 +49,6 @@ namespace com.seltavio.bus.crypt
         /// <summary>
         /// 消耗物品编号
         /// </summary>
-        private int itemNo;
+        public int itemNo;
     }
 }

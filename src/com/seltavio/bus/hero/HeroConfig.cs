@@ -84,9 +84,8 @@ namespace com.seltavio.bus.hero
         /// </summary>
         public List<HeroSkillConfig> findUnLock(int heroNo, int heroLevel)
         {
-            // This filter names isFrist, but the row class declares isFirst. parseOne finds no
-            // field with that name and fails when it reads it.
-            List<HeroSkillConfig> list = this.query(string.Format("heroNo = {0} and heroLevel <= {1} and isFrist = {2}", heroNo, heroLevel, 1));
+            // Initial skills (isFirst = 1) whose unlock level is at most heroLevel.
+            List<HeroSkillConfig> list = this.query(string.Format("heroNo = {0} and heroLevel <= {1} and isFirst = {2}", heroNo, heroLevel, 1));
             return list;
         }
 

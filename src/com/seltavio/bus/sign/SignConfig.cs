@@ -13,9 +13,9 @@ namespace com.seltavio.bus.sign
     public class SignConfig
     {
         /// <summary>
-        /// This field is private, so CQLParse cannot filter on it.
+        /// 月份
         /// </summary>
-        private int month;
+        public int month;
 
         /// <summary>
         /// 天数
