@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using com.seltavio.bus.user;
 using com.seltavio.kernel;
@@ -64,16 +65,16 @@ public class KernelTests
         Row unnamed = new Row { level = 5 };
         Assert.False(CQLParse.parse("name = abc", unnamed));
         Assert.True(CQLParse.parse("name != abc", unnamed));
-        System.Globalization.CultureInfo old = System.Globalization.CultureInfo.CurrentCulture;
-        System.Globalization.CultureInfo comma = (System.Globalization.CultureInfo)System.Globalization.CultureInfo.InvariantCulture.Clone();
+        CultureInfo old = CultureInfo.CurrentCulture;
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
         comma.NumberFormat.NumberDecimalSeparator = ",";
         comma.NumberFormat.NumberGroupSeparator = ".";
-        System.Globalization.CultureInfo.CurrentCulture = comma;
+        CultureInfo.CurrentCulture = comma;
         try
         {
             Assert.True(CQLParse.parse("rate > 1.4 and rate < 1.6", r));
         }
-        finally { System.Globalization.CultureInfo.CurrentCulture = old; }
+        finally { CultureInfo.CurrentCulture = old; }
     }
 
     [Fact]
