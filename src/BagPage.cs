@@ -275,7 +275,7 @@ public class BagPage : BasePage
         // Request layout as used here: code 10303, a timestamp in ticks, the user id, three zero
         // fields, then item number and quantity at indexes 6 and 7. The reply handler reads the
         // same indexes back.
-        msg.data = new object[] { 10303, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, curSellItemNo, curSellItemNum };
+        msg.data = new object[] { MsgCmd.SELL_ITEM_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, curSellItemNo, curSellItemNum };
         l.Add(msg);
         NetManager.sendMsg(l, new MsgCallBack(sellCallBack));
     }
@@ -490,7 +490,7 @@ public class BagPage : BasePage
         Message msg = new Message();
         // Same layout as the sell request with code 10301, plus the target hero at index 8, which
         // is 0 when no hero is needed.
-        msg.data = new object[] { 10301, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, itemNo, count, heroNo };
+        msg.data = new object[] { MsgCmd.USE_ITEM_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, itemNo, count, heroNo };
         l.Add(msg);
         NetManager.sendMsg(l, new MsgCallBack(useItemCallBack));
     }

@@ -211,7 +211,7 @@ public class ComposePage : BasePage
         close();
         List<Message> send = new List<Message>();
         Message msg = new Message();
-        msg.data = new object[] { 10302, DateTime.Now.Ticks, PlayManager.instance.userId, (int)0, (long)0, (int)0, curToItemNo, curNum };
+        msg.data = new object[] { MsgCmd.HECHENG_ITEM_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, curToItemNo, curNum };
         send.Add(msg);
         NetManager.sendMsg(send, new MsgCallBack(hechengCallBack));
     }

@@ -251,7 +251,7 @@ public class FragPage : BasePage
         Message msg = new Message();
         // Fixed layout: opcode, timestamp ticks, user id, three header slots, then item number and
         // amount at indexes 6 and 7; the reply is read at those same indexes.
-        msg.data = new object[] { 10303, DateTime.Now.Ticks, PlayManager.instance.userId, 0, (long)0, 0,  curSellItemNo, curSellItemNum}; 
+        msg.data = new object[] { MsgCmd.SELL_ITEM_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0,  curSellItemNo, curSellItemNum}; 
 
         msgs.Add(msg);
         NetManager.sendMsg(msgs, sellCallBack);

@@ -66,7 +66,7 @@ public class GoFightPage : BasePage
         PlayManager.instance.curTaskNo = curTaskNo;
 		// Same header layout as other requests; task number at index 6 and hero numbers at index
 		// 7.
-		msg.data = new object[]{11101,DateTime.Now.Ticks, PlayManager.instance.userId, 0, (long)0, 0, curTaskNo, choseHeros.ToArray()};
+		msg.data = new object[]{MsgCmd.START_ADVENTURE_CMD,DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, curTaskNo, choseHeros.ToArray()};
         msgs.Add(msg);
         NetManager.sendMsg(msgs, startAdvCallBack);
     }

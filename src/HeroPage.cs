@@ -501,7 +501,7 @@ public class HeroPage : BasePage {
         Message msg = new Message();
         //type,time,uid,errorCode,err,serverime,heroNo,skillNo
         msg.data = new object[] {
-              10104,DateTime.Now.Ticks,PlayManager.instance.userId,0,(long)0,(int)0,
+              MsgCmd.SKILL_UP_CMD,DateTime.Now.Ticks,PlayManager.instance.userId,0,0L,0,
               heroNo,skillNo
         };
         msgs.Add(msg);
@@ -550,7 +550,7 @@ public class HeroPage : BasePage {
         Message msg = new Message();
         //type,time,uid,errorCode,err,serverime,heroNo
         msg.data = new object[] {
-            10103,DateTime.Now.Ticks,PlayManager.instance.userId,0,(long)0,(int)0,
+            MsgCmd.STAR_UP_CMD,DateTime.Now.Ticks,PlayManager.instance.userId,0,0L,0,
             heroNo
         };
         msgs.Add(msg);
@@ -674,7 +674,7 @@ public class HeroPage : BasePage {
         Message msg = new Message();
         //type,time,uid,errorCode,err,serverime,heroNo
         msg.data = new object[] {
-            10102,DateTime.Now.Ticks,PlayManager.instance.userId,0,(long)0,(int)0,
+            MsgCmd.ADD_HERO_CMD,DateTime.Now.Ticks,PlayManager.instance.userId,0,0L,0,
             heroNo
         };
         msgs.Add(msg);

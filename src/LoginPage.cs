@@ -150,7 +150,7 @@ public class LoginPage : BasePage
         List<Message> msgs = new List<Message>();
 
         Message msg = new Message();
-        msg.data = new object[] { 10000, DateTime.Now.Ticks, userId, 0, 0L, 0, password };
+        msg.data = new object[] { MsgCmd.USER_LOGIN_CMD, DateTime.Now.Ticks, userId, 0, 0L, 0, password };
         msgs.Add(msg);
         NetManager.sendMsg(msgs, LoginMsgCallBack);
         sendIngMsgs.Add(msg);
@@ -226,7 +226,7 @@ public class LoginPage : BasePage
         }
         List<Message> msgs = new List<Message>();
         Message msg = new Message();
-        msg.data = new object[] { 10001, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, nickName };
+        msg.data = new object[] { MsgCmd.SET_NAME_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, nickName };
         msgs.Add(msg);
         sendIngMsgs.Add(msg);
         NetManager.sendMsg(msgs, setNickNameCallBack);
@@ -262,11 +262,11 @@ public class LoginPage : BasePage
         mainScrollPage.show();
         List<Message> msgs = new List<Message>();
         Message itemMsg = new Message();
-        itemMsg.data = new object[] { 10300, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
+        itemMsg.data = new object[] { MsgCmd.GET_ITEM_LIST_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
         Message adMsg = new Message();
-        adMsg.data = new object[] { 10100, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
+        adMsg.data = new object[] { MsgCmd.GET_HERO_LIST_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
         Message heroMsg = new Message();
-        heroMsg.data = new object[] { 11105, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
+        heroMsg.data = new object[] { MsgCmd.GET_ADVENTURE_INFOS_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
 
         msgs.Add(itemMsg);
         msgs.Add(heroMsg);
@@ -328,7 +328,7 @@ public class LoginPage : BasePage
         {
             List<Message> newMsgs = new List<Message>();
             Message msg = new Message();
-            msg.data = new object[] { 10105, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
+            msg.data = new object[] { MsgCmd.GET_FIRST_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
             newMsgs.Add(msg);
             NetManager.sendMsg(newMsgs, getFirstCallBack);
         }

@@ -43,7 +43,7 @@ public class MainScrollPage : BasePage
     {
         List<Message> msgs = new List<Message>();
         Message msg = new Message();
-        msg.data = new object[] { 11300, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
+        msg.data = new object[] { MsgCmd.GET_CALL_INFO_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
         msgs.Add(msg);
         NetManager.sendMsg(msgs, getCallInfoCallBack);
 

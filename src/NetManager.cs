@@ -50,7 +50,7 @@ public class NetManager
         if (constMsgHandlers == null)
         {
             constMsgHandlers = new Hashtable();
-            constMsgHandlers[10004] = new ConstMsgCallBack(RefreshTiliCallBack);
+            constMsgHandlers[MsgCmd.REFRESH_TILI_CMD] = new ConstMsgCallBack(RefreshTiliCallBack);
         }
     }
     public static void RefreshTiliCallBack(com.seltavio.kernel.Message msg)
@@ -94,7 +94,7 @@ public class NetManager
             for (int i = 0; i < msgs.Count; i++)
             {
                 com.seltavio.kernel.Message msg = msgs[i];
-                if (msg.MsgId == 10000)
+                if (msg.MsgId == MsgCmd.USER_LOGIN_CMD)
                 {
                     throw new System.Exception("err!");
                 }
@@ -171,7 +171,7 @@ public class NetManager
                         removeMst.Add(recvMsg);
                     }
                     //超时重发消息的回调
-                    if (recvMsg.MsgId == 10000 && recvMsg.replyId == 1)
+                    if (recvMsg.MsgId == MsgCmd.USER_LOGIN_CMD && recvMsg.replyId == 1)
                     {
                         removeMst.Add(recvMsg);
                     }
@@ -244,7 +244,7 @@ public class NetManager
     {
         return new com.seltavio.kernel.Message()
         {
-            data = new object[7] { 10000, 
+            data = new object[7] { MsgCmd.USER_LOGIN_CMD, 
                 DateTime.Now.Ticks, 
                 PlayManager.instance.userId,
                 1,//seq

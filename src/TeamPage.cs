@@ -93,7 +93,7 @@ public class TeamPage : BasePage {
 		List<Message> list = new List<Message>();
 		Message message = new Message ();	
 		// Request 10006 is rank-up; the fields after the tick are left at zero for this request.
-		message.data = new object[]{10006, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0};
+		message.data = new object[]{MsgCmd.RANK_UP_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0};
 		list.Add (message);
 		NetManager.sendMsg (list, new MsgCallBack (rankUpCallBack));
 		ConfirmPage page = uiManager.findPages<ConfirmPage> ();
@@ -129,7 +129,7 @@ public class TeamPage : BasePage {
 		List<Message> list = new List<Message>();
 		Message message = new Message ();	
 		// Request 10400 equips the selected slot; curEquipIndx is sent as the extra last field.
-		message.data = new object[]{10400, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, curEquipIndx};
+		message.data = new object[]{MsgCmd.WEAR_EQUIP_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0, curEquipIndx};
 		list.Add (message);
 		NetManager.sendMsg (list, new MsgCallBack (wearEquipCallBack));
 	}

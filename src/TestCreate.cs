@@ -404,7 +404,7 @@ public class TestCreate : MonoBehaviour
 
         Message msg = new Message();
         msg.data = new object[9];
-        msg.data[0] = 11102;
+        msg.data[0] = MsgCmd.END_ADVENTURE_CMD;
         msg.data[1] = DateTime.Now.Ticks;
         msg.data[2] = PlayManager.instance.userId;
         msg.data[3] = 0;

@@ -69,7 +69,7 @@ public class TopMenu : BasePage {
 		List<Message> list = new List<Message>();
 		Message message = new Message ();	
 		// Request 10002 buys stamina and 10003 buys money; neither carries any extra field.
-		message.data = new object[]{10002, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0};
+		message.data = new object[]{MsgCmd.BUY_TILI_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0};
 		list.Add (message);
 		NetManager.sendMsg (list, new MsgCallBack (buyTiliCallBack));
 		ConfirmPage page = uiManager.findPages<ConfirmPage>();
@@ -114,7 +114,7 @@ public class TopMenu : BasePage {
 	public void sendBuyMoney() {
 		List<Message> list = new List<Message> ();
 		Message message = new Message ();	
-		message.data = new object[]{10003, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0};
+		message.data = new object[]{MsgCmd.BUY_MONEY_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0};
 		list.Add (message);
 		NetManager.sendMsg (list, new MsgCallBack (buyMoneyCallBack));
 		ConfirmPage page = uiManager.findPages<ConfirmPage> ();

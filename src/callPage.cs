@@ -120,7 +120,7 @@ public class CallPage : BasePage
         List<Message> send = new List<Message>();
         Message msg = new Message();
         // The draw number goes in slot 6, and the reply reads it back from the same slot.
-        msg.data = new object[]{11301,DateTime.Now.Ticks,PlayManager.instance.userId,0,(long)0,0,callNo};
+        msg.data = new object[]{MsgCmd.CALL_CMD,DateTime.Now.Ticks,PlayManager.instance.userId,0,0L,0,callNo};
         send.Add(msg);
         NetManager.sendMsg(send, new MsgCallBack(callMsgCallBack));
     }

@@ -135,7 +135,7 @@ namespace GameServer
             List<Message> outs = new List<Message>();
             Account a;
             accounts.TryGetValue(req.userId ?? "", out a);
-            if (req.MsgId == 10000)
+            if (req.MsgId == MsgCmd.USER_LOGIN_CMD)
             {
                 outs.Add(Login(req, ref a));
                 return outs;
@@ -155,9 +155,9 @@ namespace GameServer
             Message rep = Dispatch(a, req);
             a.replies[(req.MsgId, req.TimeTick)] = rep;
             outs.Add(rep);
-            if (req.MsgId == 11101 && rep.errorCode == 0)
+            if (req.MsgId == MsgCmd.START_ADVENTURE_CMD && rep.errorCode == 0)
             {
-                outs.Add(Message.newMsg(new object[] { 10004, DateTime.Now.Ticks, a.userId, 0, 0L, 0, a.tili, a.tiliTime }));
+                outs.Add(Message.newMsg(new object[] { MsgCmd.REFRESH_TILI_CMD, DateTime.Now.Ticks, a.userId, 0, 0L, 0, a.tili, a.tiliTime }));
             }
             return outs;
         }
@@ -191,60 +191,60 @@ namespace GameServer
         {
             switch (req.MsgId)
             {
-                case 10001:
+                case MsgCmd.SET_NAME_CMD:
                     string nick = (string)req.data[6];
                     if (nick == null || nick.Length < 3) return Reply(req, BAD_NAME);
                     a.nickName = nick;
                     return Reply(req, 0);
-                case 10004:
+                case MsgCmd.REFRESH_TILI_CMD:
                     return Reply(req, 0, a.tili, a.tiliTime);
-                case 10300:
+                case MsgCmd.GET_ITEM_LIST_CMD:
                     {
                         if (!a.itemTabel.Contains(0)) a.itemTabel[0] = 0;
                         if (!a.itemTabel.Contains(1)) a.itemTabel[1] = 0;
                         List<int> nos = a.itemTabel.Keys.Cast<int>().OrderBy(n => n).ToList();
                         return Reply(req, 0, nos.ToArray(), nos.Select(n => (int)a.itemTabel[n]).ToArray());
                     }
-                case 11105:
+                case MsgCmd.GET_ADVENTURE_INFOS_CMD:
                     {
                         List<AdventureInfo> advs = a.adventureTabel.Values.Cast<AdventureInfo>().OrderBy(i => i.taskNo).ToList();
                         return Reply(req, 0, advs.Select(i => i.taskNo).ToArray(), advs.Select(i => i.star).ToArray(),
                             advs.Select(i => i.dayCount).ToArray(), advs.Select(i => i.resetCount).ToArray(), advs.Select(i => i.initTime).ToArray());
                     }
-                case 10100:
+                case MsgCmd.GET_HERO_LIST_CMD:
                     {
                         List<HeroInfo> hs = a.heroTabel.Values.Cast<HeroInfo>().OrderBy(h => h.heroNo).ToList();
                         return Reply(req, 0, hs.Select(h => h.heroNo).ToArray(), hs.Select(h => h.heroStar).ToArray(),
                             hs.Select(h => h.heroExp).ToArray(), hs.Select(h => h.skillInfo).ToArray());
                     }
-                case 10105:
+                case MsgCmd.GET_FIRST_CMD:
                     {
                         int first = Dao<HeroConfigDao>().getConfigs()[0].heroNo;
                         if (a.heroTabel.Count == 0) AddHero(a, first);
                         return Reply(req, 0, first);
                     }
-                case 10002:
-                case 10003:
-                    return Buy(a, req, req.MsgId == 10002);
-                case 11300:
+                case MsgCmd.BUY_TILI_CMD:
+                case MsgCmd.BUY_MONEY_CMD:
+                    return Buy(a, req, req.MsgId == MsgCmd.BUY_TILI_CMD);
+                case MsgCmd.GET_CALL_INFO_CMD:
                     {
                         int[] nos = { 0, 1, 2, 3 };
                         CallInfo[] cs = nos.Select(n => CallOf(a, n)).ToArray();
                         return Reply(req, 0, nos, cs.Select(c => c.dayCount).ToArray(), cs.Select(c => c.initTime).ToArray(), cs.Select(c => c.lastFreeTime).ToArray());
                     }
-                case 11301:
+                case MsgCmd.CALL_CMD:
                     return Call(a, req);
-                case 10102:
+                case MsgCmd.ADD_HERO_CMD:
                     return SummonFromSouls(a, req);
-                case 10103:
+                case MsgCmd.STAR_UP_CMD:
                     return StarUp(a, req);
-                case 10104:
+                case MsgCmd.SKILL_UP_CMD:
                     return SkillUp(a, req);
-                case 10301:
+                case MsgCmd.USE_ITEM_CMD:
                     return UseItem(a, req);
-                case 10302:
+                case MsgCmd.HECHENG_ITEM_CMD:
                     return Compose(a, req);
-                case 10303:
+                case MsgCmd.SELL_ITEM_CMD:
                     {
                         int itemNo = (int)req.data[6], num = (int)req.data[7];
                         if (num < 1 || a.getItemCount(itemNo) < num) return Reply(req, NOT_ENOUGH);
@@ -253,13 +253,13 @@ namespace GameServer
                         a.addItem(1, money);
                         return Reply(req, 0, itemNo, num, money);
                     }
-                case 10006:
+                case MsgCmd.RANK_UP_CMD:
                     return RankUp(a, req);
-                case 10400:
+                case MsgCmd.WEAR_EQUIP_CMD:
                     return Wear(a, req);
-                case 11101:
+                case MsgCmd.START_ADVENTURE_CMD:
                     return StartAdventure(a, req);
-                case 11102:
+                case MsgCmd.END_ADVENTURE_CMD:
                     return EndAdventure(a, req);
             }
             return Reply(req, NO_BATTLE);

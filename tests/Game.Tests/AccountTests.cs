@@ -188,7 +188,7 @@ public class AccountTests
         Play.Start();
         Play.LoginNew();
         Play.Until(() => NetManager.beConfrimMsg.Count == 0);
-        byte[] frame = Message.msg2Bytes(Message.newMsg(new object[] { 10004, 1L, "u", 0, 0L, 0, 1, 1L }));
+        byte[] frame = Message.msg2Bytes(Message.newMsg(new object[] { MsgCmd.REFRESH_TILI_CMD, 1L, "u", 0, 0L, 0, 1, 1L }));
         NetManager.recvBuffer.addData(frame, 0, frame.Length / 2);
         System.Net.Sockets.Socket dropped = NetManager.socket;
         dropped.Shutdown(System.Net.Sockets.SocketShutdown.Both);
@@ -220,8 +220,8 @@ public class AccountTests
     public void NetManagerCallsBackOnceTheWholeBatchHasComeAndHands10004ToTheTiliHandler()
     {
         NetManager.init(null);
-        Message a = Message.newMsg(new object[] { 10300, 11L, "u", 0, 0L, 0 });
-        Message b = Message.newMsg(new object[] { 11105, 12L, "u", 0, 0L, 0 });
+        Message a = Message.newMsg(new object[] { MsgCmd.GET_ITEM_LIST_CMD, 11L, "u", 0, 0L, 0 });
+        Message b = Message.newMsg(new object[] { MsgCmd.GET_ADVENTURE_INFOS_CMD, 12L, "u", 0, 0L, 0 });
         List<Message> got = null;
         NetManager.waitForMsgs.Clear();
         NetManager.waitForMsgs.AddRange(new[] { a, b });
@@ -229,20 +229,20 @@ public class AccountTests
         lock (NetManager.inRecvMsg)
         {
             NetManager.inRecvMsg.Clear();
-            NetManager.inRecvMsg.Add(Message.newMsg(new object[] { 11105, 1L, "u", 11105, 12L, 0 }));
-            NetManager.inRecvMsg.Add(Message.newMsg(new object[] { 10300, 1L, "u", 10300, 99L, 0 }));
+            NetManager.inRecvMsg.Add(Message.newMsg(new object[] { MsgCmd.GET_ADVENTURE_INFOS_CMD, 1L, "u", MsgCmd.GET_ADVENTURE_INFOS_CMD, 12L, 0 }));
+            NetManager.inRecvMsg.Add(Message.newMsg(new object[] { MsgCmd.GET_ITEM_LIST_CMD, 1L, "u", MsgCmd.GET_ITEM_LIST_CMD, 99L, 0 }));
         }
         NetManager.dealMsgs();
         Assert.Null(got);
-        lock (NetManager.inRecvMsg) NetManager.inRecvMsg.Add(Message.newMsg(new object[] { 10300, 1L, "u", 10300, 11L, 0 }));
+        lock (NetManager.inRecvMsg) NetManager.inRecvMsg.Add(Message.newMsg(new object[] { MsgCmd.GET_ITEM_LIST_CMD, 1L, "u", MsgCmd.GET_ITEM_LIST_CMD, 11L, 0 }));
         NetManager.dealMsgs();
         Assert.Equal(2, got.Count);
-        Assert.Equal(11105, got[0].MsgId);
+        Assert.Equal(MsgCmd.GET_ADVENTURE_INFOS_CMD, got[0].MsgId);
         Assert.Empty(NetManager.waitForMsgs);
         lock (NetManager.inRecvMsg)
         {
             NetManager.inRecvMsg.Clear();
-            NetManager.inRecvMsg.Add(Message.newMsg(new object[] { 10004, 1L, "u", 0, 0L, 0, 42, 77L }));
+            NetManager.inRecvMsg.Add(Message.newMsg(new object[] { MsgCmd.REFRESH_TILI_CMD, 1L, "u", 0, 0L, 0, 42, 77L }));
         }
         NetManager.dealMsgs();
         Assert.Equal(42, PlayManager.instance.tili);

@@ -13,27 +13,27 @@ public class KernelTests
     [Fact]
     public void MessageRoundTripKeepsTheReplyFieldsTheClientReads()
     {
-        Message m = Message.newMsg(new object[] { 10100, 5L, "bob", 10100, 7L, 0,
+        Message m = Message.newMsg(new object[] { MsgCmd.GET_HERO_LIST_CMD, 5L, "bob", MsgCmd.GET_HERO_LIST_CMD, 7L, 0,
             new[] { 1, 2 }, new[] { 3, 4 }, new[] { 9L, 10L }, new[] { "{}", "x" }, null, true });
         byte[] bytes = Message.msg2Bytes(m);
         Assert.Equal(bytes.Length, BitConverter.ToInt32(bytes, 0));
         Message back = Message.byte2Msg(bytes);
-        Assert.Equal(10100, back.MsgId);
+        Assert.Equal(MsgCmd.GET_HERO_LIST_CMD, back.MsgId);
         Assert.Equal(7L, back.replyTimeTick);
         Assert.Equal(new[] { 9L, 10L }, (long[])back.data[8]);
         Assert.Equal(new[] { "{}", "x" }, (string[])back.data[9]);
         Assert.Null(back.data[10]);
         Assert.True((bool)back.data[11]);
         Assert.Throws<ArgumentOutOfRangeException>(() => Message.byte2Msg(new byte[] { 200, 0, 0, 0, 1 }));
-        byte[] other = Message.msg2Bytes(Message.newMsg(new object[] { 10004, 1L, "u", 0, 0L, 0, new List<int> { 1 } }));
+        byte[] other = Message.msg2Bytes(Message.newMsg(new object[] { MsgCmd.REFRESH_TILI_CMD, 1L, "u", 0, 0L, 0, new List<int> { 1 } }));
         Assert.Throws<System.Runtime.Serialization.SerializationException>(() => Message.byte2Msg(other));
     }
 
     [Fact]
     public void RecvBufferSplitsTwoFramesThatArriveInPieces()
     {
-        Message a = Message.newMsg(new object[] { 10004, 1L, "u", 777001, 1L, 0, 5, 6L });
-        Message b = Message.newMsg(new object[] { 10004, 2L, "u", 777002, 2L, 0, 8, 9L });
+        Message a = Message.newMsg(new object[] { MsgCmd.REFRESH_TILI_CMD, 1L, "u", 777001, 1L, 0, 5, 6L });
+        Message b = Message.newMsg(new object[] { MsgCmd.REFRESH_TILI_CMD, 2L, "u", 777002, 2L, 0, 8, 9L });
         List<byte> all = new List<byte>(Message.msg2Bytes(a));
         all.AddRange(Message.msg2Bytes(b));
         lock (NetManager.inRecvMsg) NetManager.inRecvMsg.Clear();
