@@ -110,7 +110,7 @@ public class AdventurePage : BasePage {
         for (int i = 0; i < advInfo.star; i++) {
             GameObject star = new GameObject("star");
             star.AddComponent<Image>();
-            star.GetComponent<Image>().sprite = Utils.fromPath("comImg/star.png");
+            star.GetComponent<Image>().sprite = Utils.fromPath(ConstManager.STAR_PATH);
             star.transform.SetParent(starList.transform, false);
         }
 
@@ -141,7 +141,7 @@ public class AdventurePage : BasePage {
         for (int i = 0; i < monsterList.Length; i++) {
             int monseter = int.Parse(monsterList[i]);
             MonsterConfig moc = monsterConfigDao.findByNo(monseter);
-            ItemConfig heroItem = itemConfigDao.findByRealNo(0, moc.heroNo);
+            ItemConfig heroItem = itemConfigDao.findByRealNo(ConstManager.HERO_ITEM_TYPE, moc.heroNo);
             GameObject item = uiManager.InstancePrefab("HeroIconPref", enemyPanel.transform);
             Image heroIcon = item.GetComponent<Image>();
             GameObject starList = item.transform.FindChild("StarList").gameObject;
@@ -156,7 +156,7 @@ public class AdventurePage : BasePage {
             for (int j = 0; j < moc.star; j++) {
                 GameObject star = new GameObject("star");
                 star.AddComponent<Image>();
-                star.GetComponent<Image>().sprite = Utils.fromPath("comImg/star.png");
+                star.GetComponent<Image>().sprite = Utils.fromPath(ConstManager.STAR_PATH);
                 star.transform.SetParent(starList.transform, false);
             }
         }

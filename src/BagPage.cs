@@ -112,15 +112,15 @@ public class BagPage : BasePage
         });
         typeEquipBtn.onClick.AddListener(() =>
         {
-            setBagPage(2);
+            setBagPage(ConstManager.EQUIP_ITEM_TYPE);
         });
         typeSoulBtn.onClick.AddListener(() =>
         {
-            setBagPage(1);
+            setBagPage(ConstManager.HERO_SOUL_ITEM_TYE);
         });
         typeConsumeBtn.onClick.AddListener(() =>
         {
-            setBagPage(3);
+            setBagPage(ConstManager.CONSUME_ITEM_TYPE);
         });
 
 
@@ -146,7 +146,7 @@ public class BagPage : BasePage
             ItemConfig item = itemConfigDao.findByNo(itemNo);
 
             // Types 4 and 5 never appear in the bag, whatever the filter.
-            if (item.type == 5 || item.type == 4)
+            if (item.type == ConstManager.MONEY_ITEM_TYPE || item.type == ConstManager.FRAG_ITEM_TYPE)
             {
                 continue;
             }
@@ -197,7 +197,7 @@ public class BagPage : BasePage
         Text label = detailBtn.transform.FindChild("Text").GetComponent<Text>();
         // Only type 3 items (consumables) get a Use action. All other types open the drop source
         // page through the same button.
-        if (item.type == 3)
+        if (item.type == ConstManager.CONSUME_ITEM_TYPE)
         {
             label.text = PlayManager.instance.getStringValue("use");
             detailBtn.onClick.AddListener(() =>
@@ -300,7 +300,7 @@ public class BagPage : BasePage
         int getMoney = (int)msg.data[8];
         PlayManager.instance.costItem(costItemno, costItemnum);
         // Item 1 is the coin currency credited for the sale, e.g. 3 units at price 50 credit 150.
-        PlayManager.instance.addItem(1, getMoney, this);
+        PlayManager.instance.addItem(ConstManager.MONEY_NO, getMoney, this);
 
         TopMenu topMenu = uiManager.findPages<TopMenu>();
         topMenu.setTili();
@@ -371,7 +371,7 @@ public class BagPage : BasePage
     {
         ItemConfig item = itemConfigDao.findByNo(itemNo);
         ConsumeConfig consume = consumeConfigDao.findByNo(item.realNo);
-        if (consume.eff == 3)
+        if (consume.eff == ConstManager.CONSUME_EFF_HERO_EXP_ADD)
         {
             setForHero(itemNo);
             useForHeroView.SetActive(true);
@@ -434,7 +434,7 @@ public class BagPage : BasePage
 
             HeroInfo info = l[i];
             HeroConfig heroConfig = heroConfigDao.findByNo(info.heroNo);
-            ItemConfig itemConfig = itemConfigDao.findByRealNo(0, info.heroNo);
+            ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.HERO_ITEM_TYPE, info.heroNo);
             HeroExpConfig heroExpConfig = heroExpConfigDao.findByExp(info.heroNo, info.heroExp);
             image.sprite = Utils.fromPath(itemConfig.img);
             heroName.text = heroConfig.heroName;
@@ -456,7 +456,7 @@ public class BagPage : BasePage
             {
                 GameObject star = new GameObject("star");
                 star.AddComponent<Image>();
-                star.GetComponent<Image>().sprite = Utils.fromPath("comImg/star.png");
+                star.GetComponent<Image>().sprite = Utils.fromPath(ConstManager.STAR_PATH);
                 star.transform.SetParent(panel.transform, false);
             }
 
@@ -522,17 +522,17 @@ public class BagPage : BasePage
         // every pass. A non-numeric arg throws a FormatException before the screen is refreshed.
         for (int i = 0; i < count; i++)
         {
-            if (consume.eff == 0)
+            if (consume.eff == ConstManager.CONSUME_EFF_TEAM_EXP_ADD)
             {
                 long addExp = long.Parse(consume.arg);
                 PlayManager.instance.addTeamExp(addExp);
             }
-            if (consume.eff == 1)
+            if (consume.eff == ConstManager.CONSUME_EFF_TILI_ADD)
             {
                 int addTili = int.Parse(consume.arg);
                 PlayManager.instance.tili += addTili;
             }
-            if (consume.eff == 3)
+            if (consume.eff == ConstManager.CONSUME_EFF_HERO_EXP_ADD)
             {
                 int addExp = int.Parse(consume.arg);
                 PlayManager.instance.addHeroExp(addExp, heroNo);
@@ -541,7 +541,7 @@ public class BagPage : BasePage
         // Effect 2 is a bundle. arg is a JSON list of items and each line is scaled by count, e.g.
         // 2 of an item inside, used 3 times, grants 6. The scaled list also builds the confirm
         // text.
-        if (consume.eff == 2)
+        if (consume.eff == ConstManager.CONSUME_EFF_ITEM_ADD)
         {
             NeedExtraListJson l = Utils.json2object<NeedExtraListJson>(consume.arg);
             for (int i = 0; i < l.list.Count; i++)

@@ -81,7 +81,7 @@ public class ComposePage : BasePage
         FragMentConfig config = fragMentConfigDao.findByNo(toItemNo);
 
         // Fragment item of type 4 whose real number is the target item.
-        ItemConfig itemConfig = itemConfigDao.findByRealNo(4,toItemNo);
+        ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.FRAG_ITEM_TYPE, toItemNo);
 
         ItemConfig toItemConfig = itemConfigDao.findByNo(toItemNo);
         //you can compose a prepare many item onece
@@ -185,7 +185,7 @@ public class ComposePage : BasePage
 
             FragMentConfig config = fragMentConfigDao.findByNo(curToItemNo);
 
-            ItemConfig itemConfig = itemConfigDao.findByRealNo(4, curToItemNo);
+            ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.FRAG_ITEM_TYPE, curToItemNo);
 
             ItemConfig toItemConfig = itemConfigDao.findByNo(curToItemNo);
 
@@ -258,7 +258,7 @@ public class ComposePage : BasePage
     {
         FragMentConfig config = fragMentConfigDao.findByNo(curToItemNo);
 
-        ItemConfig itemConfig = itemConfigDao.findByRealNo(4, curToItemNo);
+        ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.FRAG_ITEM_TYPE, curToItemNo);
 
         ItemConfig toItemConfig = itemConfigDao.findByNo(curToItemNo);
 
@@ -279,7 +279,7 @@ public class ComposePage : BasePage
     {
         FragMentConfig config = fragMentConfigDao.findByNo(curToItemNo);
 
-        ItemConfig itemConfig = itemConfigDao.findByRealNo(4,curToItemNo);
+        ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.FRAG_ITEM_TYPE, curToItemNo);
 
         ItemConfig toItemConfig = itemConfigDao.findByNo(curToItemNo);
 
@@ -298,7 +298,7 @@ public class ComposePage : BasePage
     {
         FragMentConfig config = fragMentConfigDao.findByNo(curToItemNo);
 
-        ItemConfig itemConfig = itemConfigDao.findByRealNo(4, curToItemNo);
+        ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.FRAG_ITEM_TYPE, curToItemNo);
 
         ItemConfig toItemConfig = itemConfigDao.findByNo(curToItemNo);
 

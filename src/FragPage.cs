@@ -91,7 +91,7 @@ public class FragPage : BasePage
         });
         typeEquipBtn.onClick.AddListener(delegate()
         {
-            setBagPage(2);
+            setBagPage(ConstManager.EQUIP_ITEM_TYPE);
         });
     }
 
@@ -114,7 +114,7 @@ public class FragPage : BasePage
         {
             ItemConfig itemConfig = itemConfigDao.findByNo(itemNo);
             // Only type 4 entries are fragments; every other item in the table is skipped.
-            if (itemConfig.type != 4)
+            if (itemConfig.type != ConstManager.FRAG_ITEM_TYPE)
             {
                 continue;
             }
@@ -278,7 +278,7 @@ public class FragPage : BasePage
             int getMoney = (int)msg.data[8];
             PlayManager.instance.costItem(itemNo, itemNum);
             // Item number 1 is credited with the coins returned by the server.
-            PlayManager.instance.addItem(1, getMoney, this);
+            PlayManager.instance.addItem(ConstManager.MONEY_NO, getMoney, this);
             TopMenu menu = this.uiManager.findPages<TopMenu>();
             menu.setTili();
             menu.setMoneyAndDimonds();

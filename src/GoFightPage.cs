@@ -128,8 +128,8 @@ public class GoFightPage : BasePage
         int minIndx = 0, maxIndx = int.MaxValue;
         if (sortMethod > 0)
         {
-            minIndx = (sortMethod - 1) * 1000 + 1;
-            maxIndx = sortMethod * 1000;
+            minIndx = (sortMethod - 1) * HeroPage.HERO_NUM + 1;
+            maxIndx = sortMethod * HeroPage.HERO_NUM;
         }
 
         for (int i = 0; i < heroContent.transform.childCount; i++)
@@ -183,7 +183,7 @@ public class GoFightPage : BasePage
 
             GameObject heroObj = uiManager.InstancePrefab("OneHeroPref", heroContent.transform);
             // Type 0 item whose realNo is the hero supplies the portrait.
-            ItemConfig itemConfig = itemConfigDao.findByRealNo(0, info.heroNo);
+            ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.HERO_ITEM_TYPE, info.heroNo);
 
             GameObject starPanel = heroObj.transform.FindChild("StarList").gameObject;
             Text heroLv = heroObj.transform.FindChild("Lv").GetComponent<Text>();
@@ -200,7 +200,7 @@ public class GoFightPage : BasePage
             {
                 GameObject starObj = new GameObject("star");
                 starObj.AddComponent<Image>();
-                starObj.GetComponent<Image>().sprite = Utils.fromPath("comImg/star.png");
+                starObj.GetComponent<Image>().sprite = Utils.fromPath(ConstManager.STAR_PATH);
                 starObj.transform.SetParent(starPanel.transform, false);
             }
             Button heroBtn = heroObj.GetComponent<Button>();
@@ -228,7 +228,7 @@ public class GoFightPage : BasePage
             int heroNo = choseHeros[i];
             HeroInfo info = PlayManager.instance.heroTabel[heroNo] as HeroInfo;
             GameObject heroObj = uiManager.InstancePrefab("OneHeroPref", chosePanel.transform);
-            ItemConfig itemConfig = itemConfigDao.findByRealNo(0, info.heroNo);
+            ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.HERO_ITEM_TYPE, info.heroNo);
 
             GameObject starPanel = heroObj.transform.FindChild("StarList").gameObject;
             Text heroLv = heroObj.transform.FindChild("Lv").GetComponent<Text>();
@@ -245,7 +245,7 @@ public class GoFightPage : BasePage
             {
                 GameObject starObj = new GameObject("star");
                 starObj.AddComponent<Image>();
-                starObj.GetComponent<Image>().sprite = Utils.fromPath("comImg/star.png");
+                starObj.GetComponent<Image>().sprite = Utils.fromPath(ConstManager.STAR_PATH);
                 starObj.transform.SetParent(starPanel.transform, false);
             }
             Button heroBtn = heroObj.GetComponent<Button>();

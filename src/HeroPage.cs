@@ -268,7 +268,7 @@ public class HeroPage : BasePage {
                 for (int j = 0; j < heroInfo.heroStar; j++) {
                     GameObject star = new GameObject("star");
                     star.AddComponent<Image>();
-                    star.GetComponent<Image>().sprite = Utils.fromPath("comImg/star.png");
+                    star.GetComponent<Image>().sprite = Utils.fromPath(ConstManager.STAR_PATH);
                     star.transform.SetParent(starPanel.transform, false);
                 }
             }
@@ -312,7 +312,7 @@ public class HeroPage : BasePage {
         for (int i = 0; i < heroInfo.heroStar; i++) {
             GameObject star = new GameObject("star");
             star.AddComponent<Image>();
-            star.GetComponent<Image>().sprite = Utils.fromPath("comImg/star.png");
+            star.GetComponent<Image>().sprite = Utils.fromPath(ConstManager.STAR_PATH);
             star.transform.SetParent(startList.transform, false);
         }
         // At the top star the bar is drawn full and the count reads "0".
@@ -528,7 +528,7 @@ public class HeroPage : BasePage {
         string skillInfo = (string)msg.data[8];
         //cost: the money the skill row showed, at the level before the reply's
         HeroSkillJson upSkill = Utils.json2object<HeroSkillListJson>(skillInfo).list.Find(s => s.SkillNo == skillNo);
-        PlayManager.instance.costItem(1, heroSkillConfigDao.findBySkillNoAndLevel(skillNo, upSkill.Level - 1).money);
+        PlayManager.instance.costItem(ConstManager.MONEY_NO, heroSkillConfigDao.findBySkillNoAndLevel(skillNo, upSkill.Level - 1).money);
         //add skill
         HeroInfo heroInfo = (HeroInfo)PlayManager.instance.heroTabel[heroNo];
         heroInfo.skillInfo = skillInfo;

@@ -74,7 +74,7 @@ public class NewHeroPage : BasePage {
 			GameObject go = new GameObject ("star");
 			go.AddComponent<Image> ();
 			Image image = go.GetComponent<Image> ();
-			image.sprite = Utils.fromPath ("comImg/star.png");
+			image.sprite = Utils.fromPath (ConstManager.STAR_PATH);
 			go.transform.SetParent (starListPanel.transform, false);
 		}	
 		int newCount = count;
@@ -87,7 +87,7 @@ public class NewHeroPage : BasePage {
 			havingText.gameObject.SetActive (false);
 		} else {
 			ItemInfo iteminfo = new ItemInfo ();
-			ItemConfig itemConfig = itemConfigDao.findByRealNo (1, heroNo);
+			ItemConfig itemConfig = itemConfigDao.findByRealNo (ConstManager.HERO_SOUL_ITEM_TYE, heroNo);
 			int s = 0;
 			HeroStarConfig starConfig = heroStarConfigDao.findByNoAndStar (config.heroNo, config.star);
 			for (int i = 0; i < newCount; i++) {
@@ -123,7 +123,7 @@ public class NewHeroPage : BasePage {
 			GameObject go = new GameObject ("star");
 			go.AddComponent<Image> ();
 			Image image = go.GetComponent<Image> ();
-			image.sprite = Utils.fromPath ("comImg/star.png");
+			image.sprite = Utils.fromPath (ConstManager.STAR_PATH);
 			go.transform.SetParent (starListPanel.transform, false);
 		}
 
@@ -142,7 +142,7 @@ public class NewHeroPage : BasePage {
 			havingText.gameObject.SetActive (false);
 		} else {
 			ItemInfo iteminfo = new ItemInfo ();
-			ItemConfig itemConfig = itemConfigDao.findByRealNo (1, heroNo);
+			ItemConfig itemConfig = itemConfigDao.findByRealNo (ConstManager.HERO_SOUL_ITEM_TYE, heroNo);
 			int s = 0;
 			HeroStarConfig starConfig = heroStarConfigDao.findByNoAndStar (config.heroNo, config.star);
 			for (int i = 0; i < newCount; i++) {

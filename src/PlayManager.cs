@@ -118,7 +118,7 @@ public class PlayManager
                 TeamRankEquipConfig equipInfoConf = instance.getTeamRankEquipConfig(eInfo.list[i]);
                 // The slot's equipNo is mapped through the item table, and its realNo then selects
                 // the EquipConfig row.
-                ItemConfig c = UIManager.findConfigDao<ItemConfigDao>().findByRealNo(2, equipInfoConf.equipNo);
+                ItemConfig c = UIManager.findConfigDao<ItemConfigDao>().findByRealNo(ConstManager.EQUIP_ITEM_TYPE, equipInfoConf.equipNo);
                 EquipConfig equip = UIManager.findConfigDao<EquipConfigDao>().findByNo(c.realNo);
 
                 FightInfoJson equipFightInfo = Utils.json2object<FightInfoJson>(equip.fightInfo);
@@ -383,7 +383,7 @@ public class PlayManager
     {
         ItemConfigDao itemDao = this.getConfigDao<ItemConfigDao>();        
         ItemConfig itemConf = itemDao.findByNo(itemNo);
-        if (itemConf.type == 0)
+        if (itemConf.type == ConstManager.HERO_ITEM_TYPE)
         {
             int c =  count;
             if (page != null)
@@ -447,7 +447,7 @@ public class PlayManager
             for (int i = 0; i < eInfo.list.Count; i++)
             {
                 TeamRankEquipConfig equipInfoConf = instance.getTeamRankEquipConfig(eInfo.list[i]);
-                ItemConfig c = UIManager.findConfigDao<ItemConfigDao>().findByRealNo(2, equipInfoConf.equipNo);
+                ItemConfig c = UIManager.findConfigDao<ItemConfigDao>().findByRealNo(ConstManager.EQUIP_ITEM_TYPE, equipInfoConf.equipNo);
                 EquipConfig equip = UIManager.findConfigDao<EquipConfigDao>().findByNo(c.realNo);
 
                 FightInfoJson equipFightInfo = Utils.json2object<FightInfoJson>(equip.fightInfo);

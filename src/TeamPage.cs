@@ -175,7 +175,7 @@ public class TeamPage : BasePage {
 		nickNameText.text = PlayManager.instance.nickName;
 		for (int i = 0; i < equips.Length; i++) {
 			TeamRankEquipConfig rankEqupConfig = PlayManager.instance.getTeamRankEquipConfig(i + 1);
-			ItemConfig itemConfig = itemConfigDao.findByRealNo(2, rankEqupConfig.equipNo);
+			ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.EQUIP_ITEM_TYPE, rankEqupConfig.equipNo);
 			GameObject equipGo = equips[i];
 			Button button = equipGo.GetComponent<Button>();
 			Text text = equipGo.transform.FindChild ("Text").GetComponent<Text>();
@@ -211,7 +211,7 @@ public class TeamPage : BasePage {
 			if (equipIndx == index) {return;}
 		}	
 		TeamRankEquipConfig rankEqupConfig = PlayManager.instance.getTeamRankEquipConfig(equipIndx);
-		ItemConfig itemConfig = itemConfigDao.findByRealNo(2, rankEqupConfig.equipNo);
+		ItemConfig itemConfig = itemConfigDao.findByRealNo(ConstManager.EQUIP_ITEM_TYPE, rankEqupConfig.equipNo);
 	
 		if (PlayManager.instance.haveItem(itemConfig.itemNo)) {
 			setEquipView (itemConfig.itemNo);

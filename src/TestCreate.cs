@@ -479,7 +479,7 @@ public class TestCreate : MonoBehaviour
         int num = 0;
         for (int i = 0; i < itemNos.Length; i++)
         {
-            if (itemNos[i] == 0 || itemNos[i] == 1)
+            if (itemNos[i] == ConstManager.DIAMONDS_NO || itemNos[i] == ConstManager.MONEY_NO)
             {
                 num += 1;
             }
@@ -491,7 +491,7 @@ public class TestCreate : MonoBehaviour
         int boxIndx = 0;
         for (int i = 0; i < itemNos.Length; i++)
         {
-            if (itemNos[i] == 0 || itemNos[i] == 1)
+            if (itemNos[i] == ConstManager.DIAMONDS_NO || itemNos[i] == ConstManager.MONEY_NO)
             {
                 newDropInfo(pos, itemNos[i], counts[i], ++boxIndx, num);
             }
@@ -577,7 +577,7 @@ public class TestCreate : MonoBehaviour
                     {
                         // Item 1 adds its whole count to the money counter. Every other chest adds
                         // 1 to the box counter.
-                        if (info.itemNo == 1)
+                        if (info.itemNo == ConstManager.MONEY_NO)
                         {
                             CameraControll.instance.moneyNum += info.addCount;
                             CameraControll.instance.moneyNumText.text = CameraControll.instance.moneyNum.ToString();
@@ -899,7 +899,7 @@ public class TestCreate : MonoBehaviour
         for (int i = 0; i < heroNos.Length; i++)
         {
             int heroNo = heroNos[i];
-            ItemConfig itemConfig = UIManager.findConfigDao<ItemConfigDao>().findByRealNo(0, heroNo);
+            ItemConfig itemConfig = UIManager.findConfigDao<ItemConfigDao>().findByRealNo(ConstManager.HERO_ITEM_TYPE, heroNo);
             int[] ps = playerPoints[i];
             addHero(ps[0], ps[1], 0, heroNo,0);
             CameraControll.instance.skill_btns[i].sprite = Utils.fromPath(itemConfig.img);

@@ -58,7 +58,7 @@ public class TopMenu : BasePage {
 			ConfirmPage page = uiManager.findPages<ConfirmPage>();
 			// Price and amount depend on how many purchases were already made; type 0 is stamina
 			// and type 1 is money.
-			BuyCountConfig countConfig = buyCountConfigDao.findByCount(PlayManager.instance.tiliBuyCount, 0);
+			BuyCountConfig countConfig = buyCountConfigDao.findByCount(PlayManager.instance.tiliBuyCount, ConstManager.TILI_COUNT_NO);
 			ItemConfig itemConfig = itemConfigDao.findByNo(countConfig.itemNo);
 			String str = String.Format(PlayManager.instance.getStringValue("buy_tili_confirm"), itemConfig.itemName, countConfig.needNum, PlayManager.instance.tiliBuyCount, countConfig.buyNum);
 			page.showConfirm(str, () => {sendBuyTili ();});
@@ -86,7 +86,7 @@ public class TopMenu : BasePage {
 		}
 		// Looked up before the count increments, so the price charged is the one shown in the
 		// confirm dialog.
-		BuyCountConfig countConfig = buyCountConfigDao.findByCount(PlayManager.instance.tiliBuyCount, 0);
+		BuyCountConfig countConfig = buyCountConfigDao.findByCount(PlayManager.instance.tiliBuyCount, ConstManager.TILI_COUNT_NO);
 		PlayManager.instance.costItem(countConfig.itemNo, countConfig.needNum);
 		// Stamina is added directly and may go above the maximum shown by setTili.
 		PlayManager.instance.tili = PlayManager.instance.tili + countConfig.buyNum;
@@ -104,7 +104,7 @@ public class TopMenu : BasePage {
 			showErrMsg (10005);
 		} else {
 			ConfirmPage page = uiManager.findPages<ConfirmPage>();
-			BuyCountConfig countConfig = buyCountConfigDao.findByCount (PlayManager.instance.moneyBuyCount, 1);
+			BuyCountConfig countConfig = buyCountConfigDao.findByCount (PlayManager.instance.moneyBuyCount, ConstManager.MONEY_COUNT_NO);
 			ItemConfig itemConfig = itemConfigDao.findByNo (countConfig.itemNo);
 			String str = String.Format (PlayManager.instance.getStringValue ("buy_money_confirm"), itemConfig.itemName, countConfig.needNum, PlayManager.instance.moneyBuyCount, countConfig.buyNum);
 			page.showConfirm (str, () => {sendBuyMoney();});
@@ -129,11 +129,11 @@ public class TopMenu : BasePage {
 			showErrMsg (retMsg.errorCode);
 			return;
 		}
-		BuyCountConfig countConfig = buyCountConfigDao.findByCount (PlayManager.instance.moneyBuyCount, 1);
+		BuyCountConfig countConfig = buyCountConfigDao.findByCount (PlayManager.instance.moneyBuyCount, ConstManager.MONEY_COUNT_NO);
 		PlayManager.instance.costItem (countConfig.itemNo, countConfig.needNum);
 		// Money is granted as item 1 through addItem, not through a field, so setMoneyAndDimonds
 		// reads the new value back from the items.
-		PlayManager.instance.addItem (1, countConfig.buyNum, this);
+		PlayManager.instance.addItem (ConstManager.MONEY_NO, countConfig.buyNum, this);
 		PlayManager.instance.moneyBuyCount ++;
 		setTili ();
 		setMoneyAndDimonds ();

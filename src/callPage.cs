@@ -89,19 +89,19 @@ public class CallPage : BasePage
         // Draw numbers are fixed per button: 0 is one by money, 2 is ten by money, 1 is one by
         // diamonds, 3 is ten by diamonds. setCostIcon and setFreeText use the same numbers.
         buyOnByMoney.onClick.AddListener(()=>{
-            sendCall(0);
+            sendCall(CallInfo.MONEY_ONE_CALL);
         });
         buyTenByMoney.onClick.AddListener(() =>
         {
-            sendCall(2);
+            sendCall(CallInfo.MONEY_TEN_CALL);
         });
         buyOneByDiamonds.onClick.AddListener(() => 
         {
-            sendCall(1);
+            sendCall(CallInfo.DIAMONDS_ONE_CALL);
         });
         buyTenByDiamonds.onClick.AddListener(() =>
         {
-            sendCall(3);
+            sendCall(CallInfo.DIAMONDS_TEN_CALL);
         });
 
     }
@@ -235,10 +235,10 @@ public class CallPage : BasePage
 
     public void setCostIcon()
     {
-        setCostByArg(callConfigDao.findByType(0), moneyOneCostIcon,moneyOneCostText);
-        setCostByArg(callConfigDao.findByType(2), moneyTenCostIcon,moneyTenCostText);
-        setCostByArg(callConfigDao.findByType(1), diamondsOneCostIcon, diamondsOneCostText);
-        setCostByArg(callConfigDao.findByType(3), diamondsTenCostIcon,diamondsTenCostText);
+        setCostByArg(callConfigDao.findByType(CallInfo.MONEY_ONE_CALL), moneyOneCostIcon,moneyOneCostText);
+        setCostByArg(callConfigDao.findByType(CallInfo.MONEY_TEN_CALL), moneyTenCostIcon,moneyTenCostText);
+        setCostByArg(callConfigDao.findByType(CallInfo.DIAMONDS_ONE_CALL), diamondsOneCostIcon, diamondsOneCostText);
+        setCostByArg(callConfigDao.findByType(CallInfo.DIAMONDS_TEN_CALL), diamondsTenCostIcon,diamondsTenCostText);
     }
 
     /// <summary>
@@ -255,8 +255,8 @@ public class CallPage : BasePage
     public void setFreeText()
     {
 
-        CallConfig callConfig = callConfigDao.findByType(0);
-        CallVipConfig callvipConfig = callVipConfigDao.findByVipAndType(PlayManager.instance.vip, 0);
+        CallConfig callConfig = callConfigDao.findByType(CallInfo.MONEY_ONE_CALL);
+        CallVipConfig callvipConfig = callVipConfigDao.findByVipAndType(PlayManager.instance.vip, CallInfo.MONEY_ONE_CALL);
 
         // callTabel is keyed by draw type. A missing entry comes through as null and is handled in
         // setFreeTextByArg.
@@ -264,22 +264,22 @@ public class CallPage : BasePage
    
         setFreeTextByArg(callConfig, moneyOneText, moneyOneCostText, callvipConfig, callInfo);
 
-        callConfig = callConfigDao.findByType(2);
-        callvipConfig = callVipConfigDao.findByVipAndType(PlayManager.instance.vip, 2);
+        callConfig = callConfigDao.findByType(CallInfo.MONEY_TEN_CALL);
+        callvipConfig = callVipConfigDao.findByVipAndType(PlayManager.instance.vip, CallInfo.MONEY_TEN_CALL);
        
         callInfo = (CallInfo)PlayManager.instance.callTabel[callConfig.type];
     
         setFreeTextByArg(callConfig, moneyTenText, moneyTenCostText, callvipConfig, callInfo);
 
-        callConfig = callConfigDao.findByType(1);
-        callvipConfig = callVipConfigDao.findByVipAndType(PlayManager.instance.vip, 1);
+        callConfig = callConfigDao.findByType(CallInfo.DIAMONDS_ONE_CALL);
+        callvipConfig = callVipConfigDao.findByVipAndType(PlayManager.instance.vip, CallInfo.DIAMONDS_ONE_CALL);
 
         callInfo = (CallInfo)PlayManager.instance.callTabel[callConfig.type];
 
         setFreeTextByArg(callConfig, diamondsOneText, diamondsOneCostText, callvipConfig, callInfo);
 
-        callConfig = callConfigDao.findByType(3);
-        callvipConfig = callVipConfigDao.findByVipAndType(PlayManager.instance.vip, 3);
+        callConfig = callConfigDao.findByType(CallInfo.DIAMONDS_TEN_CALL);
+        callvipConfig = callVipConfigDao.findByVipAndType(PlayManager.instance.vip, CallInfo.DIAMONDS_TEN_CALL);
 
         callInfo = (CallInfo)PlayManager.instance.callTabel[callConfig.type];
 

@@ -38,17 +38,17 @@ public class DropPage : BasePage
 
         itemIcon.sprite = Utils.fromPath(itemConfig.img);
 
-        if (itemConfig.type == 2)
+        if (itemConfig.type == ConstManager.EQUIP_ITEM_TYPE)
         {
             
         }
 
-        if (itemConfig.type == 4)
+        if (itemConfig.type == ConstManager.FRAG_ITEM_TYPE)
         {
             
         }
 
-        if (itemConfig.type == 1)
+        if (itemConfig.type == ConstManager.HERO_SOUL_ITEM_TYE)
         {
            
         }

@@ -200,8 +200,8 @@ namespace GameServer
                     return Reply(req, 0, a.tili, a.tiliTime);
                 case MsgCmd.GET_ITEM_LIST_CMD:
                     {
-                        if (!a.itemTabel.Contains(0)) a.itemTabel[0] = 0;
-                        if (!a.itemTabel.Contains(1)) a.itemTabel[1] = 0;
+                        if (!a.itemTabel.Contains(ConstManager.DIAMONDS_NO)) a.itemTabel[ConstManager.DIAMONDS_NO] = 0;
+                        if (!a.itemTabel.Contains(ConstManager.MONEY_NO)) a.itemTabel[ConstManager.MONEY_NO] = 0;
                         List<int> nos = a.itemTabel.Keys.Cast<int>().OrderBy(n => n).ToList();
                         return Reply(req, 0, nos.ToArray(), nos.Select(n => (int)a.itemTabel[n]).ToArray());
                     }
@@ -228,7 +228,7 @@ namespace GameServer
                     return Buy(a, req, req.MsgId == MsgCmd.BUY_TILI_CMD);
                 case MsgCmd.GET_CALL_INFO_CMD:
                     {
-                        int[] nos = { 0, 1, 2, 3 };
+                        int[] nos = { CallInfo.MONEY_ONE_CALL, CallInfo.DIAMONDS_ONE_CALL, CallInfo.MONEY_TEN_CALL, CallInfo.DIAMONDS_TEN_CALL };
                         CallInfo[] cs = nos.Select(n => CallOf(a, n)).ToArray();
                         return Reply(req, 0, nos, cs.Select(c => c.dayCount).ToArray(), cs.Select(c => c.initTime).ToArray(), cs.Select(c => c.lastFreeTime).ToArray());
                     }
@@ -250,7 +250,7 @@ namespace GameServer
                         if (num < 1 || a.getItemCount(itemNo) < num) return Reply(req, NOT_ENOUGH);
                         int money = Dao<ItemConfigDao>().findByNo(itemNo).price * num;
                         a.costItem(itemNo, num);
-                        a.addItem(1, money);
+                        a.addItem(ConstManager.MONEY_NO, money);
                         return Reply(req, 0, itemNo, num, money);
                     }
                 case MsgCmd.RANK_UP_CMD:
@@ -303,7 +303,7 @@ namespace GameServer
                 }
                 HeroConfig hc = Dao<HeroConfigDao>().findByNo(heroNo);
                 int souls = dups * (Dao<HeroStarConfigDao>().findByNoAndStar(heroNo, hc.star).soulNum / 2);
-                if (souls > 0) a.addItem(Dao<ItemConfigDao>().findByRealNo(1, heroNo).itemNo, souls);
+                if (souls > 0) a.addItem(Dao<ItemConfigDao>().findByRealNo(ConstManager.HERO_SOUL_ITEM_TYE, heroNo).itemNo, souls);
             }
             a.heroItems.Clear();
         }
@@ -315,12 +315,12 @@ namespace GameServer
             int count = tili ? a.tiliBuyCount : a.moneyBuyCount;
             int limit = tili ? team.buyTili + vip.buyTili : team.buyMoney + vip.buyMoney;
             if (count > limit) return Reply(req, tili ? TILI_LIMIT : MONEY_LIMIT);
-            BuyCountConfig price = Dao<BuyCountConfigDao>().findByCount(count, tili ? 0 : 1);
+            BuyCountConfig price = Dao<BuyCountConfigDao>().findByCount(count, tili ? ConstManager.TILI_COUNT_NO : ConstManager.MONEY_COUNT_NO);
             if (price == null) return Reply(req, tili ? TILI_LIMIT : MONEY_LIMIT);
             if (a.getItemCount(price.itemNo) < price.needNum) return Reply(req, NOT_ENOUGH);
             a.costItem(price.itemNo, price.needNum);
             if (tili) { a.tili += price.buyNum; a.tiliBuyCount++; }
-            else { a.addItem(1, price.buyNum); a.moneyBuyCount++; }
+            else { a.addItem(ConstManager.MONEY_NO, price.buyNum); a.moneyBuyCount++; }
             return Reply(req, 0);
         }
 
@@ -371,7 +371,7 @@ namespace GameServer
             int heroNo = (int)req.data[6];
             HeroConfig hc = Dao<HeroConfigDao>().findByNo(heroNo);
             if (hc == null || a.heroTabel.Contains(heroNo)) return Reply(req, NO_HERO);
-            int soulItem = Dao<ItemConfigDao>().findByRealNo(1, heroNo).itemNo;
+            int soulItem = Dao<ItemConfigDao>().findByRealNo(ConstManager.HERO_SOUL_ITEM_TYE, heroNo).itemNo;
             int souls = Dao<HeroStarConfigDao>().findByNoAndStar(heroNo, hc.star).soulNum;
             if (a.getItemCount(soulItem) < souls || !Owns(a, hc.needExtra)) return Reply(req, NOT_ENOUGH);
             Take(a, hc.needExtra);
@@ -387,7 +387,7 @@ namespace GameServer
             if (hi == null) return Reply(req, NO_HERO);
             HeroStarConfig next = Dao<HeroStarConfigDao>().findByNoAndStar(heroNo, hi.heroStar + 1);
             if (next == null) return Reply(req, AT_MAX);
-            int soulItem = Dao<ItemConfigDao>().findByRealNo(1, heroNo).itemNo;
+            int soulItem = Dao<ItemConfigDao>().findByRealNo(ConstManager.HERO_SOUL_ITEM_TYE, heroNo).itemNo;
             if (a.getItemCount(soulItem) < next.soulNum || !Owns(a, next.needExtra)) return Reply(req, NOT_ENOUGH);
             Take(a, next.needExtra);
             a.costItem(soulItem, next.soulNum);
@@ -405,8 +405,8 @@ namespace GameServer
             HeroSkillConfigDao dao = Dao<HeroSkillConfigDao>();
             if (dao.findBySkillNoAndLevel(skillNo, skill.Level + 1) == null) return Reply(req, AT_MAX);
             int cost = dao.findBySkillNoAndLevel(skillNo, skill.Level).money;
-            if (a.getItemCount(1) < cost) return Reply(req, NOT_ENOUGH);
-            a.costItem(1, cost);
+            if (a.getItemCount(ConstManager.MONEY_NO) < cost) return Reply(req, NOT_ENOUGH);
+            a.costItem(ConstManager.MONEY_NO, cost);
             skill.Level++;
             hi.skillInfo = Utils.object2json(skills);
             return Reply(req, 0, heroNo, skillNo, hi.skillInfo);
@@ -419,14 +419,14 @@ namespace GameServer
             ItemConfig item = Dao<ItemConfigDao>().findByNo(itemNo);
             if (item == null || count < 1 || a.getItemCount(itemNo) < count) return Reply(req, NOT_ENOUGH);
             ConsumeConfig c = Dao<ConsumeConfigDao>().findByNo(item.realNo);
-            if (c == null || (c.eff == 3 && !a.heroTabel.Contains(heroNo))) return Reply(req, NO_HERO);
+            if (c == null || (c.eff == ConstManager.CONSUME_EFF_HERO_EXP_ADD && !a.heroTabel.Contains(heroNo))) return Reply(req, NO_HERO);
             a.costItem(itemNo, count);
             for (int i = 0; i < count; i++)
             {
-                if (c.eff == 0) a.addTeamExp(long.Parse(c.arg));
-                if (c.eff == 1) a.tili += int.Parse(c.arg);
-                if (c.eff == 2) foreach (NeedExtraItemJson e in Utils.json2object<NeedExtraListJson>(c.arg).list) Grant(a, e.ItemNo, e.ItemCount);
-                if (c.eff == 3) AddHeroExp(a, int.Parse(c.arg), heroNo);
+                if (c.eff == ConstManager.CONSUME_EFF_TEAM_EXP_ADD) a.addTeamExp(long.Parse(c.arg));
+                if (c.eff == ConstManager.CONSUME_EFF_TILI_ADD) a.tili += int.Parse(c.arg);
+                if (c.eff == ConstManager.CONSUME_EFF_ITEM_ADD) foreach (NeedExtraItemJson e in Utils.json2object<NeedExtraListJson>(c.arg).list) Grant(a, e.ItemNo, e.ItemCount);
+                if (c.eff == ConstManager.CONSUME_EFF_HERO_EXP_ADD) AddHeroExp(a, int.Parse(c.arg), heroNo);
             }
             return Reply(req, 0, itemNo, count, heroNo);
         }
@@ -456,12 +456,12 @@ namespace GameServer
         {
             int toItemNo = (int)req.data[6], num = (int)req.data[7];
             FragMentConfig f = Dao<FragMentConfigDao>().findByNo(toItemNo);
-            ItemConfig frag = Dao<ItemConfigDao>().findByRealNo(4, toItemNo);
+            ItemConfig frag = Dao<ItemConfigDao>().findByRealNo(ConstManager.FRAG_ITEM_TYPE, toItemNo);
             if (f == null || frag == null || num < 1) return Reply(req, NOT_ENOUGH);
             int fragNum = f.needNum * num, money = f.needMoney * num;
-            if (a.getItemCount(frag.itemNo) < fragNum || a.getItemCount(1) < money || !Owns(a, f.needExtra, num)) return Reply(req, NOT_ENOUGH);
+            if (a.getItemCount(frag.itemNo) < fragNum || a.getItemCount(ConstManager.MONEY_NO) < money || !Owns(a, f.needExtra, num)) return Reply(req, NOT_ENOUGH);
             a.costItem(frag.itemNo, fragNum);
-            a.costItem(1, money);
+            a.costItem(ConstManager.MONEY_NO, money);
             a.addItem(toItemNo, num);
             return Reply(req, 0, toItemNo, num, frag.itemNo, fragNum, new[] { 1 }, new[] { money });
         }
@@ -483,7 +483,7 @@ namespace GameServer
             int slot = (int)req.data[6];
             TeamRankEquipConfig e = Dao<TeamRankEquipConfigDao>().findByRankAndIndex(a.rank, slot);
             if (e == null) return Reply(req, NOT_ENOUGH);
-            ItemConfig item = Dao<ItemConfigDao>().findByRealNo(2, e.equipNo);
+            ItemConfig item = Dao<ItemConfigDao>().findByRealNo(ConstManager.EQUIP_ITEM_TYPE, e.equipNo);
             EquipInfoJson worn = Utils.json2object<EquipInfoJson>(a.equipInfo) ?? new EquipInfoJson { list = new List<int>() };
             if (worn.list.Contains(slot)) return Reply(req, WORN);
             if (a.getItemCount(item.itemNo) < 1) return Reply(req, NOT_ENOUGH);
