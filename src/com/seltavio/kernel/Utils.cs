@@ -12,7 +12,7 @@ namespace com.seltavio.kernel
         /// This is the tick count at which getSeconds, getMillis and getTicks count zero. Each of
         /// them shifts by it.
         /// </summary>
-        public static long d = 621356256000000000L;
+        public static long epochTicks = 621356256000000000L;
 
         public static bool inSameDay(DateTime d1, DateTime d2)
         {
@@ -67,14 +67,14 @@ namespace com.seltavio.kernel
         {
             // One tick is 100 ns, so 10,000 ticks make a millisecond. For example, 25,000,000
             // ticks is 2,500 ms.
-            return subTicks / 10000;
+            return subTicks / TimeSpan.TicksPerMillisecond;
         }
         /// <summary>
         /// ticks转换为秒
         /// </summary>
         public static long subSeconds(long subTicks)
         {
-            return subTicks / 10000000;
+            return subTicks / TimeSpan.TicksPerSecond;
         }
 
         /// <summary>
@@ -82,14 +82,12 @@ namespace com.seltavio.kernel
         /// </summary>
         public static string getSecondsTimeString(long seconds)
         {
-            // The names are shuffled: second holds minutes and sec holds seconds. For example,
-            // 3725 becomes 01:02:05.
+            // For example, 3725 becomes 01:02:05.
             long hour = seconds / 3600;
-            long min = seconds % 3600;
-            long second = min / 60;
-            min %= 60;
-            long sec = min;
-            return String.Format("{0:D2}:{1:D2}:{2:D2}", hour, second, sec);
+            long rest = seconds % 3600;
+            long minute = rest / 60;
+            long second = rest % 60;
+            return String.Format("{0:D2}:{1:D2}:{2:D2}", hour, minute, second);
         }
 
         /// <summary>
@@ -97,7 +95,7 @@ namespace com.seltavio.kernel
         /// </summary>
         public static long second2Ticks(long seconds)
         {
-            return seconds * 10000000;
+            return seconds * TimeSpan.TicksPerSecond;
         }
 
         /// <summary>
@@ -105,9 +103,9 @@ namespace com.seltavio.kernel
         /// </summary>
         public static int getSeconds(long ticks)
         {
-            // The cast to int overflows once the difference from d is more than about 68 years of
-            // seconds.
-            return (int)((ticks - d) / 10000000);
+            // The cast to int overflows once the difference from epochTicks is more than about 68
+            // years of seconds.
+            return (int)((ticks - epochTicks) / TimeSpan.TicksPerSecond);
         }
 
         /// <summary>
@@ -115,7 +113,7 @@ namespace com.seltavio.kernel
         /// </summary>
         public static long getMillis(long ticks)
         {
-            return (ticks - d) / 10000;
+            return (ticks - epochTicks) / TimeSpan.TicksPerMillisecond;
         }
 
         /// <summary>
@@ -123,7 +121,7 @@ namespace com.seltavio.kernel
         /// </summary>
         public static long getTicks(long millis)
         {
-            return millis * 10000 + d;
+            return millis * TimeSpan.TicksPerMillisecond + epochTicks;
         }
 
         /// <summary>
@@ -131,9 +129,9 @@ namespace com.seltavio.kernel
         /// </summary>
         public static long day2ticks(int day)
         {
-            // One day is 864,000,000,000 ticks. The long literal makes the product long, so it
+            // One day is 864,000,000,000 ticks. TicksPerDay is a long, so the product is long and
             // does not overflow int.
-            return day * 864000000000;
+            return day * TimeSpan.TicksPerDay;
         }
 
         public static string getSArray(String[] ary)
