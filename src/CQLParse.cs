@@ -20,11 +20,11 @@ public class CQLParse
 				// Taking the last "(" before the first ")" gives an innermost group that has no
 				// nested parentheses.
 				before = before.Substring(before.LastIndexOf('('));
-				bool val_1 = parseSimple(before, obj);
+				bool groupVal = parseSimple(before, obj);
 				// IndexOf finds the first equal text, so a repeated identical group is replaced at
 				// its first occurrence, and a later pass handles the next copy.
 				int indx = tmp.IndexOf(before);
-				if (val_1) {
+				if (groupVal) {
 					tmp = tmp.Substring(0, indx) + "t" + tmp.Substring(indx + before.Length);
 				} else {
 					tmp = tmp.Substring(0, indx) + "f" + tmp.Substring(indx + before.Length);
@@ -46,56 +46,56 @@ public class CQLParse
 				// The spaces around the keywords are required, so a field or value containing "or"
 				// or "and" is not split.
 				if (tmp.Contains(" or ") || tmp.Contains(" and ")) {
-					int indx_1 = 0;
-					int indx_2 = 0;
-					int indx_3 = tmp.Length;
+					int opStart = 0;
+					int rightStart = 0;
+					int rightEnd = tmp.Length;
 					bool isOr = true;
 					for (int i = 0; i < tmp.Length; i++) {
 						if (tmp.Substring(i).StartsWith(" or ")) {
 							// Position 0 is used as "not found yet". A keyword must therefore
 							// start after index 0, which the leading trim ensures.
-							if (indx_1 == 0) {
-								indx_1 = i;
-								indx_2 = i + 4;
+							if (opStart == 0) {
+								opStart = i;
+								rightStart = i + 4;
 								isOr = true;
 							} else {
 								// The second keyword bounds the right operand, so each pass folds
 								// only the leftmost pair of operands.
-								indx_3 = i;
+								rightEnd = i;
 								break;
 							}
 						}
 						if (tmp.Substring(i).StartsWith(" and ")) {
-							if (indx_1 == 0) {
-								indx_1 = i;
-								indx_2 = i + 5;
+							if (opStart == 0) {
+								opStart = i;
+								rightStart = i + 5;
 								isOr = false;
 							} else {
-								indx_3 = i;
+								rightEnd = i;
 								break;
 							}
 						}
 					}
 					// Replacing this prefix with a marker lets the next pass fold the marker with
 					// the following operand. For example, "a or b and c" becomes "t and c".
-					String _part_11 = tmp.Substring(0, indx_3);
-					String part1_1 = tmp.Substring(0, indx_1);
-					String part2_1 = tmp.Substring(indx_2, indx_3 - indx_2);
-					bool val1_1 = parseOne(part1_1, obj);
-					bool val2_1 = parseOne(part2_1, obj);
-					int indx_4 = tmp.IndexOf(_part_11);
-					String before_1 = tmp.Substring(0, indx_4);
-					String after_1 = tmp.Substring(indx_4 + _part_11.Length);
+					String pair = tmp.Substring(0, rightEnd);
+					String left = tmp.Substring(0, opStart);
+					String right = tmp.Substring(rightStart, rightEnd - rightStart);
+					bool leftVal = parseOne(left, obj);
+					bool rightVal = parseOne(right, obj);
+					int pairIndx = tmp.IndexOf(pair);
+					String before = tmp.Substring(0, pairIndx);
+					String after = tmp.Substring(pairIndx + pair.Length);
 					if (isOr) {
-						if (val1_1 || val2_1) {
-							tmp = before_1 + "t" + after_1;
+						if (leftVal || rightVal) {
+							tmp = before + "t" + after;
 						} else {
-							tmp = before_1 + "f" + after_1;
+							tmp = before + "f" + after;
 						}
-					} else if (val1_1 && val2_1) {
-						tmp = before_1 + "t" + after_1;
+					} else if (leftVal && rightVal) {
+						tmp = before + "t" + after;
 					} else {
-						tmp = before_1 + "f" + after_1;
+						tmp = before + "f" + after;
 					}
 
 				} else {
@@ -119,39 +119,39 @@ public class CQLParse
 		    }
 		    // 运算符，0未知操作符，1!=，2>=，3<=，4=，5>，6<
 		    int comp_type = 0;
-		    int indx_1 = 0;
-		    int indx_2 = 0;
+		    int opIndx = 0;
+		    int valIndx = 0;
 		    // Two-character operators are checked before "=", ">" and "<". Otherwise "a>=1" would
 		    // be matched by "=" and split into "a>" and "1".
 		    if (tmp.IndexOf("!=") != -1) {
 			    comp_type = 1;
-			    indx_1 = tmp.IndexOf("!=");
-			    indx_2 = indx_1 + 2;
+			    opIndx = tmp.IndexOf("!=");
+			    valIndx = opIndx + 2;
 		    } else if (tmp.IndexOf(">=") != -1) {
 			    comp_type = 2;
-			    indx_1 = tmp.IndexOf(">=");
-			    indx_2 = indx_1 + 2;
+			    opIndx = tmp.IndexOf(">=");
+			    valIndx = opIndx + 2;
 		    } else if (tmp.IndexOf("<=") != -1) {
 			    comp_type = 3;
-			    indx_1 = tmp.IndexOf("<=");
-			    indx_2 = indx_1 + 2;
+			    opIndx = tmp.IndexOf("<=");
+			    valIndx = opIndx + 2;
 		    } else if (tmp.IndexOf("=") != -1) {
 			    comp_type = 4;
-			    indx_1 = tmp.IndexOf("=");
-			    indx_2 = indx_1 + 1;
+			    opIndx = tmp.IndexOf("=");
+			    valIndx = opIndx + 1;
 		    } else if (tmp.IndexOf(">") != -1) {
 			    comp_type = 5;
-			    indx_1 = tmp.IndexOf(">");
-			    indx_2 = indx_1 + 1;
+			    opIndx = tmp.IndexOf(">");
+			    valIndx = opIndx + 1;
 		    } else if (tmp.IndexOf("<") != -1) {
 			    comp_type = 6;
-			    indx_1 = tmp.IndexOf("<");
-			    indx_2 = indx_1 + 1;
+			    opIndx = tmp.IndexOf("<");
+			    valIndx = opIndx + 1;
 		    } else {
 			    throw new Exception("parse err");
 		    }
-		    String prop = tmp.Substring(0, indx_1).Trim();
-		    String val = tmp.Substring(indx_2).Trim();
+		    String prop = tmp.Substring(0, opIndx).Trim();
+		    String val = tmp.Substring(valIndx).Trim();
 		    if (val.StartsWith("'")) {
 			    // A quoted value loses its first and last characters, so 'abc' becomes abc. The
 			    // closing quote is assumed and not checked.

@@ -41,7 +41,7 @@ public class GenZongDan : Skill {
 	public GenZongDanArg arg;
 	private Animation animation;
 	private GameObject startObj;
-	private GameObject ylcObj;
+	private GameObject gzdObj;
 	private GameObject bombObj;
 	
 	private float bombX;
@@ -50,23 +50,23 @@ public class GenZongDan : Skill {
 	// Update is called once per frame
 	void Update () {
 		behaviour();
-		if(!isPause && ylcObj!=null && target!=null){
+		if(!isPause && gzdObj!=null && target!=null){
 			if(needBomb()){
 				showBomb();
 			}else{
 				// Movement happens on the ground plane as (z,x) pairs. Height stays unchanged.
-				Vector2 from = new Vector2(ylcObj.transform.position.z,ylcObj.transform.position.x);
+				Vector2 from = new Vector2(gzdObj.transform.position.z,gzdObj.transform.position.x);
 				Vector2 to = new Vector2(target.transform.position.z,target.transform.position.x);
 				Vector2 n = Vector2.MoveTowards(from,to,Time.deltaTime*arg.moveSpd);
-				Vector3 newPos = new Vector3(n.y,ylcObj.transform.position.y,n.x);
-				ylcObj.transform.position = newPos;
+				Vector3 newPos = new Vector3(n.y,gzdObj.transform.position.y,n.x);
+				gzdObj.transform.position = newPos;
 			}
 		}
 	}
 	
 	private bool needBomb(){
-		float x1 = ylcObj.transform.position.z;
-		float y1 = ylcObj.transform.position.x;
+		float x1 = gzdObj.transform.position.z;
+		float y1 = gzdObj.transform.position.x;
 		float x2 = target.transform.position.z;
 		float y2 = target.transform.position.x;
 		float xa = Mathf.Abs(x2-x1);
@@ -80,10 +80,10 @@ public class GenZongDan : Skill {
 		bombX = pos.z;
 		bombY = pos.x;
 		// Drops the projectile's pending lifetime destroy before destroying it directly.
-		cancelPauseInvokeG(ylcObj);
+		cancelPauseInvokeG(gzdObj);
 		
-		Destroy(ylcObj);
-		ylcObj = null;
+		Destroy(gzdObj);
+		gzdObj = null;
 		
 		addHits();
 		execEff();
@@ -138,7 +138,7 @@ public class GenZongDan : Skill {
 		// tssj is the fraction of the animation at which the projectile launches.
 		float tiggerTime = endTime * arg.tssj;
 		addPauseInvoke(showStart,"showStart",0f);
-		addPauseInvoke(showYLC,"showYLC",tiggerTime);
+		addPauseInvoke(showGZD,"showGZD",tiggerTime);
 		addPauseInvoke(doCallBack,"doCallBack",endTime);
 		
 	}
@@ -151,9 +151,9 @@ public class GenZongDan : Skill {
 		}
 		// The projectile keeps flying after cancel unless the owner is dead or the target is gone.
 		if(owner==null || owner.hp <=0 || target==null){
-			if(ylcObj!=null){
+			if(gzdObj!=null){
 				isPause = true;
-				Destroy(ylcObj);
+				Destroy(gzdObj);
 			}
 		}
 	}
@@ -163,8 +163,8 @@ public class GenZongDan : Skill {
 		if(startObj!=null){
 			TestCreate.instance.pauseGameObject(startObj);
 		}
-		if(ylcObj!=null){
-			TestCreate.instance.pauseGameObject(ylcObj);
+		if(gzdObj!=null){
+			TestCreate.instance.pauseGameObject(gzdObj);
 		}
 		if(bombObj!=null){
 			TestCreate.instance.pauseGameObject(bombObj);
@@ -176,8 +176,8 @@ public class GenZongDan : Skill {
 		if(startObj!=null){
 			TestCreate.instance.resumeGameObject(startObj);
 		}
-		if(ylcObj!=null){
-			TestCreate.instance.resumeGameObject(ylcObj);
+		if(gzdObj!=null){
+			TestCreate.instance.resumeGameObject(gzdObj);
 		}
 		if(bombObj!=null){
 			TestCreate.instance.resumeGameObject(bombObj);
@@ -199,12 +199,12 @@ public class GenZongDan : Skill {
 		}
 	}
 	
-	private void showYLC(){
-		ylcObj = TestCreate.instance.loadByPath(arg.resource);
-		ylcObj.transform.position = owner.transform.position+arg.pos;
-		ylcObj.transform.LookAt(target.transform.position);
+	private void showGZD(){
+		gzdObj = TestCreate.instance.loadByPath(arg.resource);
+		gzdObj.transform.position = owner.transform.position+arg.pos;
+		gzdObj.transform.LookAt(target.transform.position);
 		// A projectile that never reaches its target is removed after 30 s.
-		addPauseInvoke(ylcObj ,30f);
+		addPauseInvoke(gzdObj ,30f);
 	}
 	
 	private void execEff(){
@@ -228,8 +228,8 @@ public class GenZongDan : Skill {
 		if(bombObj!=null){
 			Destroy(bombObj);
 		}
-		if(ylcObj!=null){
-			Destroy(ylcObj);
+		if(gzdObj!=null){
+			Destroy(gzdObj);
 		}
 		Destroy(this.gameObject);
 	}

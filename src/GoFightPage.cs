@@ -145,7 +145,7 @@ public class GoFightPage : BasePage
             {
                 continue;
             }
-            HeroExpConfig config2 = heroExpConfigDao.findByExp(info.heroNo, info.heroExp);
+            HeroExpConfig expConfig = heroExpConfigDao.findByExp(info.heroNo, info.heroExp);
 
             bool find = false;
             // Insertion sort by level, highest first; equal levels keep table order because
@@ -153,8 +153,8 @@ public class GoFightPage : BasePage
             for (int i = 0; i < heros.Count; i++)
             {
                 HeroInfo oldInfo = heros[i];
-                HeroExpConfig config3 = heroExpConfigDao.findByExp(oldInfo.heroNo, oldInfo.heroExp);
-                if (config2.level > config3.level)
+                HeroExpConfig oldExpConfig = heroExpConfigDao.findByExp(oldInfo.heroNo, oldInfo.heroExp);
+                if (expConfig.level > oldExpConfig.level)
                 {
                     heros.Insert(i, info);
                     find = true;

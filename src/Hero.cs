@@ -210,7 +210,7 @@ public class Hero : PauseBehaviour
         Vector2 pos2 = Camera.main.WorldToScreenPoint(pos);
         // Screen space has y up from the bottom; GUI space has y down from the top.
         pos2 = new Vector2(pos2.x, Screen.height - pos2.y);
-        Vector2 vector2 = GUI.skin.label.CalcSize(new GUIContent(blood_red));
+        Vector2 barSize = GUI.skin.label.CalcSize(new GUIContent(blood_red));
         // hp is clamped so the bar width never goes negative.
         if (hp < 0)
         {
@@ -221,8 +221,8 @@ public class Hero : PauseBehaviour
         int width = blood_red.width * hp / maxHp;
         if (showTime > 0)
         {
-            GUI.DrawTexture(new Rect(pos2.x - vector2.x / 2, pos2.y - vector2.y, vector2.x, vector2.y), blood_black);
-            GUI.DrawTexture(new Rect(pos2.x - vector2.x / 2, pos2.y - vector2.y, width, vector2.y), blood_red);
+            GUI.DrawTexture(new Rect(pos2.x - barSize.x / 2, pos2.y - barSize.y, barSize.x, barSize.y), blood_black);
+            GUI.DrawTexture(new Rect(pos2.x - barSize.x / 2, pos2.y - barSize.y, width, barSize.y), blood_red);
         }
 
         /**
@@ -230,7 +230,7 @@ public class Hero : PauseBehaviour
 		 * */
         Vector2 nameSize = GUI.skin.label.CalcSize(new GUIContent(name));
         GUI.color = Color.black;
-        GUI.Label(new Rect(pos2.x - nameSize.x / 2, pos2.y - nameSize.y - vector2.y, nameSize.x, nameSize.y), name);
+        GUI.Label(new Rect(pos2.x - nameSize.x / 2, pos2.y - nameSize.y - barSize.y, nameSize.x, nameSize.y), name);
 
 
         for (int i = 0; i < showLabels.Count; i++)

@@ -29,7 +29,7 @@ public class HeroPage : BasePage {
     public GameObject detailMain;
     public Image heroIcon;
     public Text heroName;
-    public GameObject startList;
+    public GameObject starList;
     public Text lvText;
     public Text fightText;
     public Text expText;
@@ -102,7 +102,7 @@ public class HeroPage : BasePage {
         detailMain = findChild(new string[] { "HeroDetailPanel", "MainPanel" });
         heroIcon = findChild(new string[] { "HeroDetailPanel", "MainPanel", "HeroIcon" }).GetComponent<Image>();
         heroName = findChild(new string[] { "HeroDetailPanel", "MainPanel", "HeroName" }).GetComponent<Text>();
-        startList = findChild(new string[] { "HeroDetailPanel", "MainPanel", "StarList" });
+        starList = findChild(new string[] { "HeroDetailPanel", "MainPanel", "StarList" });
         lvText = findChild(new string[] { "HeroDetailPanel", "MainPanel", "InfoPanel", "lv" }).GetComponent<Text>();
         fightText = findChild(new string[] { "HeroDetailPanel", "MainPanel", "InfoPanel", "fight" }).GetComponent<Text>();
         expText = findChild(new string[] { "HeroDetailPanel", "MainPanel", "InfoPanel", "exp" }).GetComponent<Text>();
@@ -304,16 +304,16 @@ public class HeroPage : BasePage {
         // heroExp 160 show "60/150".
         expText.text = (heroInfo.heroExp - curExpConfig.expL).ToString() + "/" + (curExpConfig.expH - curExpConfig.expL).ToString();
         heroIcon.sprite = Utils.fromPath(item.img);
-        //start
-        for (int i = 0; i < startList.transform.childCount; i++) {
-            GameObject child = startList.transform.GetChild(i).gameObject;
+        //star
+        for (int i = 0; i < starList.transform.childCount; i++) {
+            GameObject child = starList.transform.GetChild(i).gameObject;
             GameObject.Destroy(child);
         }
         for (int i = 0; i < heroInfo.heroStar; i++) {
             GameObject star = new GameObject("star");
             star.AddComponent<Image>();
             star.GetComponent<Image>().sprite = Utils.fromPath(ConstManager.STAR_PATH);
-            star.transform.SetParent(startList.transform, false);
+            star.transform.SetParent(starList.transform, false);
         }
         // At the top star the bar is drawn full and the count reads "0".
         if (nextStarConfig == null) {
@@ -555,7 +555,7 @@ public class HeroPage : BasePage {
         };
         msgs.Add(msg);
         // The confirm dialog is closed right after sending, without waiting for the reply.
-        NetManager.sendMsg(msgs,new MsgCallBack(startUpCallBack));
+        NetManager.sendMsg(msgs,new MsgCallBack(starUpCallBack));
         ConfirmPage confirmPage = uiManager.findPages<ConfirmPage>();
         confirmPage.close();
     }
@@ -563,7 +563,7 @@ public class HeroPage : BasePage {
     /// <summary>
     /// Runs when the star-up reply arrives and applies the costs locally.
     /// </summary>
-    public void startUpCallBack(List<Message> msgs) {
+    public void starUpCallBack(List<Message> msgs) {
         ConnectMask connectMask = uiManager.findPages<ConnectMask>();
         connectMask.close();
         Message msg = msgs[0];

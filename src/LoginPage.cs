@@ -263,14 +263,14 @@ public class LoginPage : BasePage
         List<Message> msgs = new List<Message>();
         Message itemMsg = new Message();
         itemMsg.data = new object[] { MsgCmd.GET_ITEM_LIST_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
-        Message adMsg = new Message();
-        adMsg.data = new object[] { MsgCmd.GET_HERO_LIST_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
         Message heroMsg = new Message();
-        heroMsg.data = new object[] { MsgCmd.GET_ADVENTURE_INFOS_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
+        heroMsg.data = new object[] { MsgCmd.GET_HERO_LIST_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
+        Message adMsg = new Message();
+        adMsg.data = new object[] { MsgCmd.GET_ADVENTURE_INFOS_CMD, DateTime.Now.Ticks, PlayManager.instance.userId, 0, 0L, 0 };
 
         msgs.Add(itemMsg);
-        msgs.Add(heroMsg);
         msgs.Add(adMsg);
+        msgs.Add(heroMsg);
         NetManager.sendMsg(msgs, getBaseInfoCallBack);
         uiManager.handlerTiliTimer();
     }
@@ -290,32 +290,32 @@ public class LoginPage : BasePage
         TopMenu topMenu = uiManager.findPages<TopMenu>();
         topMenu.setMoneyAndDimonds();
 
-        int[] chapterNos = (int[])adMsg.data[6];
+        int[] taskNos = (int[])adMsg.data[6];
         int[] starNums = (int[])adMsg.data[7];
         int[] dayCounts = (int[])adMsg.data[8];
         int[] resetCounts = (int[])adMsg.data[9];
         long[] initTimes = (long[])adMsg.data[10];
 
-        for (int i = 0; i < chapterNos.Length; i++)
+        for (int i = 0; i < taskNos.Length; i++)
         {
             AdventureInfo adInfo = new AdventureInfo();
             adInfo.dayCount = dayCounts[i];
             adInfo.initTime = initTimes[i];
             adInfo.resetCount = resetCounts[i];
             adInfo.star = starNums[i];
-            adInfo.taskNo = chapterNos[i];
+            adInfo.taskNo = taskNos[i];
             PlayManager.instance.setAdventureData(adInfo);
         }
 
         int[] heroNos = (int[])heroMsg.data[6];
-        int[] levels = (int[])heroMsg.data[7];
-        long[] expiredTimes = (long[])heroMsg.data[8];
-        string[] equip = (string[])heroMsg.data[9];
+        int[] heroStars = (int[])heroMsg.data[7];
+        long[] heroExps = (long[])heroMsg.data[8];
+        string[] skillInfos = (string[])heroMsg.data[9];
 
 
         for (int i = 0; i < heroNos.Length; i++)
         {
-            PlayManager.instance.addHero(heroNos[i], levels[i], expiredTimes[i], equip[i]);
+            PlayManager.instance.addHero(heroNos[i], heroStars[i], heroExps[i], skillInfos[i]);
         }
 
 

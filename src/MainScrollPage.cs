@@ -14,8 +14,8 @@ public class MainScrollPage : BasePage
         this.page = page;
         this.uiManager = uiManager;
 
-        Button btn1 = findChild("MainScrollContent", "Adventure").GetComponent<Button>();
-        btn1.onClick.AddListener(delegate
+        Button mapBtn = findChild("MainScrollContent", "Adventure").GetComponent<Button>();
+        mapBtn.onClick.AddListener(delegate
         {
             MapPage mapPage = uiManager.findPages<MapPage>();
             mapPage.setMapPage();
@@ -23,13 +23,13 @@ public class MainScrollPage : BasePage
             mapPage.page.SetActive(true);
         });
 
-        Button btn2 = findChild("MainScrollContent", "Call").GetComponent<Button>();
-        btn2.onClick.AddListener(delegate {
+        Button callBtn = findChild("MainScrollContent", "Call").GetComponent<Button>();
+        callBtn.onClick.AddListener(delegate {
 
             sendGetCallInfo();
         });
 
-        Button btn3 = findChild("MainScrollContent", "Expedition").GetComponent<Button>();
+        Button expeditionBtn = findChild("MainScrollContent", "Expedition").GetComponent<Button>();
         Button sportBtn = findChild("MainScrollContent", "Sport").GetComponent<Button>();
         Button trialBtn = findChild("MainScrollContent", "Trial").GetComponent<Button>();
         Button mailBtn = findChild("MainScrollContent", "Mail").GetComponent<Button>();

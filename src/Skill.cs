@@ -38,48 +38,48 @@ public class Skill : PauseBehaviour
 		string[] datas = arg.Split(new char[]{','});
 		FieldInfo[] fs = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
 		int c = 0;
-		object i = type.Assembly.CreateInstance(type.FullName);
+		object obj = type.Assembly.CreateInstance(type.FullName);
 		for( int index=0;index<fs.Length;index++){
 			if(fs[index].FieldType.Equals(typeof(int))){
-				fs[index].SetValue(i , int.Parse(datas[c++]));
+				fs[index].SetValue(obj, int.Parse(datas[c++]));
 			}
 			if(fs[index].FieldType.Equals(typeof(float))){
-				fs[index].SetValue(i , float.Parse(datas[c++], CultureInfo.InvariantCulture));
+				fs[index].SetValue(obj, float.Parse(datas[c++], CultureInfo.InvariantCulture));
 			}
 			if(fs[index].FieldType.Equals(typeof(Vector3))){
 				Vector3 v = new Vector3(float.Parse(datas[c++], CultureInfo.InvariantCulture),float.Parse(datas[c++], CultureInfo.InvariantCulture),float.Parse(datas[c++], CultureInfo.InvariantCulture));
-				fs[index].SetValue(i,v);
+				fs[index].SetValue(obj,v);
 			}
 			if(fs[index].FieldType.Equals(typeof(string))){
-				fs[index].SetValue(i , datas[c++]);
+				fs[index].SetValue(obj, datas[c++]);
 			}
 			if(fs[index].FieldType.Equals(typeof(int[]))){
-				int length = (int)fs[index-1].GetValue(i);
+				int length = (int)fs[index-1].GetValue(obj);
 				int[] arr = new int[length];
 				for(int jj=0;jj<length;jj++){
 					arr[jj] = int.Parse(datas[c++]);
 				}
-				fs[index].SetValue(i,arr);
+				fs[index].SetValue(obj,arr);
 			}
 			if(fs[index].FieldType.Equals(typeof(float[]))){
-				int length = (int)fs[index-1].GetValue(i);
+				int length = (int)fs[index-1].GetValue(obj);
 				float[] arr = new float[length];
 				for(int jj=0;jj<length;jj++){
 					arr[jj] = float.Parse(datas[c++], CultureInfo.InvariantCulture);
 				}
-				fs[index].SetValue(i,arr);
+				fs[index].SetValue(obj,arr);
 			}
 			if(fs[index].FieldType.Equals(typeof(string[]))){
-				int length = (int)fs[index-1].GetValue(i);
+				int length = (int)fs[index-1].GetValue(obj);
 				string[] arr = new string[length];
 				for(int jj=0;jj<length;jj++){
 					arr[jj] = datas[c++];
 				}
-				fs[index].SetValue(i,arr);
+				fs[index].SetValue(obj,arr);
 			}
 			
 		}
-		return i;
+		return obj;
 	}
 	
 	

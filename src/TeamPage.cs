@@ -48,7 +48,7 @@ public class TeamPage : BasePage {
 		for (int i = 1; i <= 6; i++) {
 			equips [i - 1] = findChild ("DetailPanel", "EquipPanel", "Equip" + i);
 			
-			Button btnComposeItem = equips[i - 1].GetComponent<Button>();
+			Button equipBtn = equips[i - 1].GetComponent<Button>();
 		}
 		lvText = findChild ("DetailPanel", "InfoPanel", "lv").GetComponent<Text>();
 		rankText = findChild ("DetailPanel", "InfoPanel", "rank").GetComponent<Text>();

@@ -135,7 +135,7 @@ public class TestCreate : MonoBehaviour
     /// Bundle path mapped to AssetBundle. Keys are added with a null value by AddAsb and filled in
     /// by AsynAbs.
     /// </summary>
-    public Hashtable asserts = new Hashtable();
+    public Hashtable assets = new Hashtable();
 
     /// <summary>
     /// Gathers every bundle the battle can need: the stage, each hero and its skills and effects,
@@ -165,8 +165,8 @@ public class TestCreate : MonoBehaviour
                         string[] infos = skillConfig.effs.Split(',');
                         for (int k = 0; k < infos.Length; k++)
                         {
-                            int d = int.Parse(infos[k]);
-                            EffectConfig effect = effctConfigDao.findByNo(d);
+                            int effNo = int.Parse(infos[k]);
+                            EffectConfig effect = effctConfigDao.findByNo(effNo);
                             AddAsb(effect.asbs);
                         }
                     }
@@ -197,8 +197,8 @@ public class TestCreate : MonoBehaviour
                             string[] infos = skillConfig.effs.Split(',');
                             for (int k2 = 0; k2 < infos.Length; k2++)
                             {
-                                int d = int.Parse(infos[k2]);
-                                EffectConfig effect = effctConfigDao.findByNo(d);
+                                int effNo = int.Parse(infos[k2]);
+                                EffectConfig effect = effctConfigDao.findByNo(effNo);
                                 AddAsb(effect.asbs);
                             }
                         }
@@ -221,9 +221,9 @@ public class TestCreate : MonoBehaviour
             for (int i = 0; i < infos.Length; i++)
             {
                 if (infos[i] != null && infos[i] != string.Empty
-                    && !asserts.Contains(infos[i]))
+                    && !assets.Contains(infos[i]))
                 {
-                    asserts[infos[i]] = null;
+                    assets[infos[i]] = null;
                 }
             }
         }
@@ -234,7 +234,7 @@ public class TestCreate : MonoBehaviour
         try
         {
             // The bundle is null if the path was never collected or its download failed.
-            AssetBundle bundle = (AssetBundle)asserts[path];
+            AssetBundle bundle = (AssetBundle)assets[path];
             if (bundle == null)
             {
                 Debug.Log(path);
@@ -259,7 +259,7 @@ public class TestCreate : MonoBehaviour
     public IEnumerator AsynAbs()
     {
         List<String> paths = new List<string>();
-        foreach (var path in asserts.Keys)
+        foreach (var path in assets.Keys)
         {
             paths.Add((string)path);
         }
@@ -274,7 +274,7 @@ public class TestCreate : MonoBehaviour
                 Logger.Log("asynabs err:" + (www.error));
             }
             // Stored even after an error, so the slot can stay null.
-            asserts[paths[i]] = www.assetBundle;
+            assets[paths[i]] = www.assetBundle;
             www.Dispose();
             // Progress fraction, for example 3 of 12 bundles gives 0.25.
             float loadPer = (float)(i + 1) / (float)paths.Count;
@@ -344,13 +344,12 @@ public class TestCreate : MonoBehaviour
             int heroNum = GoFightPage.HeroString2List(PlayManager.instance.heros).Count;
 
             pauseAll();
-            // Despite its name, this counts player-camp heroes still alive.
-            int herosDeadNum = 0;
+            int herosAliveNum = 0;
             for (int i = 0; i < heros.Count; i++)
             {
                 if (heros[i] != null && heros[i].camp == 0 && heros[i].hp > 0)
                 {
-                    herosDeadNum++;
+                    herosAliveNum++;
                 }
                 if (heros[i] != null)
                 {
@@ -374,11 +373,11 @@ public class TestCreate : MonoBehaviour
             // Stars: no survivors gives 0 (loss), all survivors give 3, anything in between gives
             // 2.
             int star = 0;
-            if (herosDeadNum == 0)
+            if (herosAliveNum == 0)
             {
                 star = 0;
             }
-            else if (herosDeadNum == heroNum)
+            else if (herosAliveNum == heroNum)
             {
                 star = 3;
             }
@@ -1064,7 +1063,7 @@ public class TestCreate : MonoBehaviour
     public static void setGameObjectLayer(string layer)
     {
         GameObject[] objs = GameObject.FindObjectsOfType<GameObject>();
-        GameObject sence = GameObject.FindGameObjectWithTag("MainCamera");
+        GameObject mainCamera = GameObject.FindGameObjectWithTag("MainCamera");
         GameObject plane = CameraControll.s_plane;
         GameObject maskCamera = CameraControll.s_maskCamera;
         for (int i = 0; i < objs.Length; i++)
@@ -1075,7 +1074,7 @@ public class TestCreate : MonoBehaviour
             {
                 continue;
             }
-            if (tm == sence || tm == plane || tm == maskCamera)
+            if (tm == mainCamera || tm == plane || tm == maskCamera)
             {
                 continue;
             }
