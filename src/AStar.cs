@@ -82,7 +82,7 @@ public class AStar
         List<AStarPoint> openList = new List<AStarPoint>();
         List<AStarPoint> closeList = new List<AStarPoint>();
         // 将起始点放进开启列表
-        map[startY * column + startX].h = getH((int)startX, (int)startY, (int)endX,(int)endY);
+        map[startY * column + startX].h = getH(startX, startY, endX, endY);
         map[startY * column + startX].g = 0;
         map[startY * column + startX].f = map[startY * column + startX].h + map[startY * column + startX].g;
         openList.Add(map[startY * column + startX]);
@@ -123,13 +123,13 @@ public class AStar
             }
            openList.Remove(minPoint);
             //设置子节点的信息
-            for (int i = 0; i < (minPoint).childrens.Count; ++i)
+            for (int i = 0; i < minPoint.childrens.Count; ++i)
             {
                 // The goal is accepted even if marked blocked, and its father is set before the
                 // blocked check.
                 if (minPoint.childrens[i].x == endX && minPoint.childrens[i].y == endY)
                 {
-                    minPoint.childrens[i].father = (minPoint);
+                    minPoint.childrens[i].father = minPoint;
                     openList.Add(minPoint.childrens[i]);
                     break;
                 }
@@ -150,7 +150,7 @@ public class AStar
                         minPoint.childrens[i].g = minPoint.g + 1.4f;
                     }
                     minPoint.childrens[i].f = minPoint.childrens[i].g + minPoint.childrens[i].h;
-                    minPoint.childrens[i].father = (minPoint);
+                    minPoint.childrens[i].father = minPoint;
                     openList.Add(minPoint.childrens[i]);
 
                 }
@@ -162,7 +162,7 @@ public class AStar
                     {
                         minPoint.childrens[i].g = g;
                         minPoint.childrens[i].f = g + minPoint.childrens[i].h;
-                        minPoint.childrens[i].father = (minPoint);
+                        minPoint.childrens[i].father = minPoint;
                     }
                 }
             }

@@ -23,8 +23,8 @@ public class FirstLoad : MonoBehaviour {
 
     public void checkNeedLoad() {
         if (File.Exists(getPersistentDataPathByName(DIR_NAME + "/loaded"))) {
-            base.CancelInvoke();
-            UIManager uiManager = base.GetComponent<UIManager>();
+            CancelInvoke();
+            UIManager uiManager = GetComponent<UIManager>();
             uiManager.UIManagerStar();
         } else {
             firstLoadStreamingAssets();
@@ -78,7 +78,7 @@ public class FirstLoad : MonoBehaviour {
     public void firstLoadOver() {
         //拷贝完成的标记, 中途退出的下次重新拷贝
         File.WriteAllText(getPersistentDataPathByName(DIR_NAME + "/loaded"), string.Empty);
-        UIManager uiManager = base.GetComponent<UIManager>();
+        UIManager uiManager = GetComponent<UIManager>();
         uiManager.UIManagerStar();
     }
 

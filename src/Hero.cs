@@ -464,8 +464,7 @@ public class Hero : PauseBehaviour
         // Cell index is y*mapW+x; e.g. mapW 10 and cell (3,2) give 23. Standing marks that cell
         // taken and frees the reserved next cell.
         MapPoint mp = t.toMapPoint(transform.position);
-        int nowP = mp.y * t.mapW + mp.x;
-        this.nowP = nowP;
+        nowP = mp.y * t.mapW + mp.x;
         t.setMapInfo(nowP, 1);
 
         ResetWillPos();

@@ -86,7 +86,6 @@ public class NewHeroPage : BasePage {
 		if (newCount == 0) {
 			havingText.gameObject.SetActive (false);
 		} else {
-			ItemInfo iteminfo = new ItemInfo ();
 			ItemConfig itemConfig = itemConfigDao.findByRealNo (ConstManager.HERO_SOUL_ITEM_TYE, heroNo);
 			int s = 0;
 			HeroStarConfig starConfig = heroStarConfigDao.findByNoAndStar (config.heroNo, config.star);
@@ -95,8 +94,7 @@ public class NewHeroPage : BasePage {
 				// soulNum 5 and 3 duplicates give 2 * 3 = 6.
 				s += starConfig.soulNum / 2;
 			} 			
-			String zz = string.Format (PlayManager.instance.getStringValue ("had_hero"), config.heroName, newCount, config.star, s);
-			havingText.text = zz;
+			havingText.text = string.Format (PlayManager.instance.getStringValue ("had_hero"), config.heroName, newCount, config.star, s);
 			havingText.gameObject.SetActive (true);
 		}
 	}
@@ -141,7 +139,6 @@ public class NewHeroPage : BasePage {
 		if (newCount == 0) {
 			havingText.gameObject.SetActive (false);
 		} else {
-			ItemInfo iteminfo = new ItemInfo ();
 			ItemConfig itemConfig = itemConfigDao.findByRealNo (ConstManager.HERO_SOUL_ITEM_TYE, heroNo);
 			int s = 0;
 			HeroStarConfig starConfig = heroStarConfigDao.findByNoAndStar (config.heroNo, config.star);
@@ -151,8 +148,7 @@ public class NewHeroPage : BasePage {
 			// Duplicates are turned into soul items here, once per call; the item is the one
 			// configured with real type 1 for this hero.
 			PlayManager.instance.addItem (itemConfig.itemNo, s, this);
-			String zz = string.Format (PlayManager.instance.getStringValue ("had_hero"), config.heroName, newCount, config.star, s);
-			havingText.text = zz;
+			havingText.text = string.Format (PlayManager.instance.getStringValue ("had_hero"), config.heroName, newCount, config.star, s);
 			havingText.gameObject.SetActive (true);
 		}
 	}

@@ -385,11 +385,10 @@ public class PlayManager
         ItemConfig itemConf = itemDao.findByNo(itemNo);
         if (itemConf.type == ConstManager.HERO_ITEM_TYPE)
         {
-            int c =  count;
             if (page != null)
             {
                 NewHeroPage nhp = page.uiManager.findPages<NewHeroPage>();
-                nhp.showNewHero(itemConf.realNo, c);
+                nhp.showNewHero(itemConf.realNo, count);
             }
             else
             {

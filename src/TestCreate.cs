@@ -111,8 +111,7 @@ public class TestCreate : MonoBehaviour
             }
 
             PlayManager.instance.heros = GoFightPage.HeroList2String(heros);
-            var taskNoStr = "1";
-            PlayManager.instance.curTaskNo = Int32.Parse(taskNoStr);
+            PlayManager.instance.curTaskNo = 1;
         }
     }
 
@@ -268,7 +267,7 @@ public class TestCreate : MonoBehaviour
             String wwwPath = getAsbPath(paths[i]);
             WWW www = new WWW(wwwPath);
             yield return www;
-            if (www.error != null || ((string)string.Empty).Equals(www.error))
+            if (www.error != null || string.Empty.Equals(www.error))
             {
                 err += "asynabs err" + (www.error) + "\r\n";
                 Logger.Log("asynabs err:" + (www.error));
@@ -277,7 +276,7 @@ public class TestCreate : MonoBehaviour
             assets[paths[i]] = www.assetBundle;
             www.Dispose();
             // Progress fraction, for example 3 of 12 bundles gives 0.25.
-            float loadPer = (float)(i + 1) / (float)paths.Count;
+            float loadPer = (float)(i + 1) / paths.Count;
             CameraControll.instance.loadBar.value = loadPer;
             CameraControll.instance.loadText.text = "load.. " + (i + 1).ToString() + "/" + paths.Count.ToString();
         }
@@ -862,7 +861,6 @@ public class TestCreate : MonoBehaviour
     public static void setImageColor(Image img, float a, float r, float g, float b)
     {
         img.color = new Color(r, g, b, a);
-        Color color = img.color;
     }
 
     public static void setImageGray(Image img)

@@ -160,7 +160,7 @@ namespace com.seltavio.kernel
 				object val = CQLParse.getVal(field.FieldType, values[i]);
 				field.SetValue (obj, val);
 			}
-			configs.Add((T)(Object)obj);
+			configs.Add((T)obj);
 		}
 		
 		/// <summary>
@@ -201,7 +201,7 @@ namespace com.seltavio.kernel
 			T config = default(T);
 			Random r = new Random();
 			// An empty table makes Next(0) return 0, so the index throws.
-			config = (T)configs[r.Next(configs.Count)];
+			config = configs[r.Next(configs.Count)];
 			return config;
 		}
 		
