@@ -8,11 +8,11 @@ using com.seltavio.kernel;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1-J8 and J28 through scene 0 against the server stand-in, and the tables and network rules they rest on.</summary>
+/// <summary>Start, log in, register, server list, nickname, first hero, stamina and the left menu through scene 0 against the server stand-in, and the tables and network rules they rest on.</summary>
 public class AccountTests
 {
     [Fact]
-    public void J1StartCopiesDataOnceLoadsEveryTableAndShowsTheLoginPage()
+    public void StartCopiesDataOnceLoadsEveryTableAndShowsTheLoginPage()
     {
         string dir = Play.Start();
         Assert.True(File.Exists(dir + "/YDATA/assets/configs/Hero.csv"));
@@ -75,7 +75,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J2LogInShowsTheMainScreenOrTheErrors()
+    public void LogInShowsTheMainScreenOrTheErrors()
     {
         Play.Start();
         Driver.Click("LoginPage/EnterGameView/startGame");
@@ -101,7 +101,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J3RegisterMakesTheAccountAndCancelGoesBack()
+    public void RegisterMakesTheAccountAndCancelGoesBack()
     {
         Play.Start();
         Driver.Click("LoginPage/EnterGameView/startGame");
@@ -120,7 +120,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J4StartGameUsesTheSavedLoginAlsoAfterARestart()
+    public void StartGameUsesTheSavedLoginAlsoAfterARestart()
     {
         string dir = Play.Start();
         Driver.Click("LoginPage/EnterGameView/startGame");
@@ -135,7 +135,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J5ServerListOffersAHundredAndLabelsTheChosenOne()
+    public void ServerListOffersAHundredAndLabelsTheChosenOne()
     {
         Play.Start();
         Driver.Click("LoginPage/EnterGameView/ServerList");
@@ -147,7 +147,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J6NicknameIsSetOrRefusedWhenShort()
+    public void NicknameIsSetOrRefusedWhenShort()
     {
         Play.Start();
         string user = Play.LoginToNickname();
@@ -161,7 +161,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J7FirstHeroIsShownAndOwned()
+    public void FirstHeroIsShownAndOwned()
     {
         Play.Start();
         string user = Play.LoginToNickname();
@@ -183,7 +183,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J8StaminaTextFollowsTheServer()
+    public void StaminaTextFollowsTheServer()
     {
         Play.Start();
         Play.LoginNew();
@@ -202,7 +202,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J28LeftMenuClosesAndOpensAndThePageRemembers()
+    public void LeftMenuClosesAndOpensAndThePageRemembers()
     {
         Play.Start();
         Play.LoginNew();

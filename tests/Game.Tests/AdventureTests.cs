@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J23-J27 against the server stand-in (the battle runs frames without waiting), and the rules under them.</summary>
+/// <summary>Map, task page, team pick, battle and back against the server stand-in (the battle runs frames without waiting), and the rules under them.</summary>
 public class AdventureTests
 {
     const string Task = "AdventurePage/TaskDesPanel";
@@ -39,7 +39,7 @@ public class AdventureTests
     }
 
     [Fact]
-    public void J23MapOpensAtTheNextTaskChapterAndLocksByTheRules()
+    public void MapOpensAtTheNextTaskChapterAndLocksByTheRules()
     {
         Play.Start();
         Play.LoginNew();
@@ -69,7 +69,7 @@ public class AdventureTests
     }
 
     [Fact]
-    public void J24TaskPageShowsTheTaskAndTheSweepPanelAtThreeStars()
+    public void TaskPageShowsTheTaskAndTheSweepPanelAtThreeStars()
     {
         Play.Start();
         Play.LoginNew();
@@ -92,7 +92,7 @@ public class AdventureTests
     }
 
     [Fact]
-    public void J25PickingHeroesShowsTeamPowerAndFightLoadsTheBattle()
+    public void PickingHeroesShowsTeamPowerAndFightLoadsTheBattle()
     {
         Play.Start();
         Play.LoginNew();
@@ -134,7 +134,7 @@ public class AdventureTests
     }
 
     [Fact]
-    public void J26BattleRunsToAWinOrALossAndSendsTheResult()
+    public void BattleRunsToAWinOrALossAndSendsTheResult()
     {
         Play.Start();
         Play.LoginNew();
@@ -198,7 +198,7 @@ public class AdventureTests
     }
 
     [Fact]
-    public void J27BackFromBattleRestoresSceneZeroWithTheRewards()
+    public void BackFromBattleRestoresSceneZeroWithTheRewards()
     {
         Play.Start();
         Play.LoginNew();

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J17-J20 against the server stand-in, and the bag and compose rules they rest on.</summary>
+/// <summary>Bag, selling, using items, fragments and compose against the server stand-in, and the bag and compose rules they rest on.</summary>
 public class BagTests
 {
     /// <summary>Clicks the grid cells as a user does until the detail shows the wanted item.</summary>
@@ -26,7 +26,7 @@ public class BagTests
     }
 
     [Fact]
-    public void J17BagShowsItemsByTypeAndSellsPriceTimesCount()
+    public void BagShowsItemsByTypeAndSellsPriceTimesCount()
     {
         Play.Start();
         Play.LoginNew();
@@ -62,7 +62,7 @@ public class BagTests
     }
 
     [Fact]
-    public void J18UsingConsumablesAppliesEachEffect()
+    public void UsingConsumablesAppliesEachEffect()
     {
         Play.Start();
         Play.LoginNew();
@@ -107,7 +107,7 @@ public class BagTests
     }
 
     [Fact]
-    public void J19FragmentsShowDetailSellAndOpenCompose()
+    public void FragmentsShowDetailSellAndOpenCompose()
     {
         Play.Start();
         Play.LoginNew();
@@ -131,7 +131,7 @@ public class BagTests
     }
 
     [Fact]
-    public void J20ComposeMakesTheItemOrRefusesWithTooFew()
+    public void ComposeMakesTheItemOrRefusesWithTooFew()
     {
         Play.Start();
         Play.LoginNew();

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J13-J16 against the server stand-in, and the hero rules they rest on.</summary>
+/// <summary>Hero list and detail, skill up, star up and summon from souls against the server stand-in, and the hero rules they rest on.</summary>
 public class HeroTests
 {
     const string List = "HeroPage/HeroListPanel/HeroList/HeroContent";
@@ -28,7 +28,7 @@ public class HeroTests
     static string SkillRow(int i, string child) { return Play.Text(Skills + "/SkillOnePref(Clone)[" + i + "]/" + child); }
 
     [Fact]
-    public void J13HeroListFiltersSortsAndShowsTheDetailTabs()
+    public void HeroListFiltersSortsAndShowsTheDetailTabs()
     {
         Play.Start();
         Play.LoginNew();
@@ -64,7 +64,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void J14SkillUpRaisesTheLevelAndTakesTheShownCost()
+    public void SkillUpRaisesTheLevelAndTakesTheShownCost()
     {
         Play.Start();
         Play.LoginNew();
@@ -88,7 +88,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void J15StarUpThroughTheConfirmUntilStarMax()
+    public void StarUpThroughTheConfirmUntilStarMax()
     {
         Play.Start();
         Play.LoginNew();
@@ -116,7 +116,7 @@ public class HeroTests
     }
 
     [Fact]
-    public void J16SummonFromSoulsOrShowWhereSoulsDrop()
+    public void SummonFromSoulsOrShowWhereSoulsDrop()
     {
         Play.Start();
         Play.LoginNew();

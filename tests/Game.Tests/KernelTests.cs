@@ -7,7 +7,7 @@ using com.seltavio.kernel;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules under every job: the wire format, CQL, table loading, pausable timers; and J29.</summary>
+/// <summary>The rules under every job: the wire format, CQL, table loading, pausable timers; and NavTest.</summary>
 public class KernelTests
 {
     [Fact]
@@ -128,7 +128,7 @@ public class KernelTests
     }
 
     [Fact]
-    public void J29NavTestTurnsAndMovesTowardItsTarget()
+    public void NavTestTurnsAndMovesTowardItsTarget()
     {
         GameObject target = new GameObject("target");
         target.transform.position = new Vector3(6, -2, 3);

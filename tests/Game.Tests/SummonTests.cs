@@ -5,11 +5,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J9-J12 against the server stand-in, and the item and free-draw rules they rest on.</summary>
+/// <summary>Buying stamina and money, summons and the new hero page against the server stand-in, and the item and free-draw rules they rest on.</summary>
 public class SummonTests
 {
     [Fact]
-    public void J9BuyStaminaRaisesTiliAndStopsAtTheLimit()
+    public void BuyStaminaRaisesTiliAndStopsAtTheLimit()
     {
         Play.Start();
         Play.LoginNew();
@@ -36,7 +36,7 @@ public class SummonTests
     }
 
     [Fact]
-    public void J10BuyMoneyAddsGoldAndStopsAtTheLimit()
+    public void BuyMoneyAddsGoldAndStopsAtTheLimit()
     {
         Play.Start();
         Play.LoginNew();
@@ -52,7 +52,7 @@ public class SummonTests
     }
 
     [Fact]
-    public void J11SummonShowsFreeTextsRewardsAgainAndRefusals()
+    public void SummonShowsFreeTextsRewardsAgainAndRefusals()
     {
         Play.Start();
         Play.LoginNew();
@@ -85,7 +85,7 @@ public class SummonTests
     }
 
     [Fact]
-    public void J12NewHeroPageShowsDuplicatesAsSoulsAndNextCloses()
+    public void NewHeroPageShowsDuplicatesAsSoulsAndNextCloses()
     {
         Play.Start();
         Play.LoginNew();

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>J21-J22 against the server stand-in, and the team rules they rest on.</summary>
+/// <summary>The team page, rank up and wearing equipment against the server stand-in, and the team rules they rest on.</summary>
 public class TeamTests
 {
     const string Info = "TeamPage/DetailPanel/InfoPanel";
@@ -12,7 +12,7 @@ public class TeamTests
     static float Alpha(int slot) { return Driver.Find(Slots + "/Equip" + slot).GetComponent<Image>().color.a; }
 
     [Fact]
-    public void J21TeamPageShowsTheTeamAndRanksUpUntilRankMax()
+    public void TeamPageShowsTheTeamAndRanksUpUntilRankMax()
     {
         Play.Start();
         string user = Play.LoginNew();
@@ -47,7 +47,7 @@ public class TeamTests
     }
 
     [Fact]
-    public void J22WearingEquipmentLightsTheSlotOrOpensCompose()
+    public void WearingEquipmentLightsTheSlotOrOpensCompose()
     {
         Play.Start();
         Play.LoginNew();
