@@ -76,35 +76,35 @@ public class BagPage : BasePage
         this.page = page;
         this.uiManager = uiManager;
 
-        detailPanel = findChild(new string[] { "DetailPanel" });
-        itemIcon = findChild(new string[] { "DetailPanel", "ItemIcon" }).GetComponent<Image>();
-        itemNameText = findChild(new string[] { "DetailPanel", "ItemName" }).GetComponent<Text>();
-        hadText = findChild(new string[] { "DetailPanel", "HavingText" }).GetComponent<Text>();
-        desText = findChild(new string[] { "DetailPanel", "Description", "Text" }).GetComponent<Text>();
-        sellMoneyText = findChild(new string[] { "DetailPanel", "Sell", "sellMoney" }).GetComponent<Text>();
-        sellBtn = findChild(new string[] { "DetailPanel", "Btn2" }).GetComponent<Button>();
-        detailBtn = findChild(new string[] { "DetailPanel", "Btn1" }).GetComponent<Button>();
-        itemListPanel = findChild(new string[] { "ItemListPanel" });
-        itemContent = findChild(new string[] { "ItemListPanel", "ItemList", "ItemContent" });
-        typeAllBtn = findChild(new string[] { "ItemListPanel", "TypeSel", "all" }).GetComponent<Button>();
-        typeEquipBtn = findChild(new string[] { "ItemListPanel", "TypeSel", "equip" }).GetComponent<Button>();
-        typeSoulBtn = findChild(new string[] { "ItemListPanel", "TypeSel", "soul" }).GetComponent<Button>();
-        typeConsumeBtn = findChild(new string[] { "ItemListPanel", "TypeSel", "consume" }).GetComponent<Button>();
+        detailPanel = findChild("DetailPanel");
+        itemIcon = findChild("DetailPanel", "ItemIcon").GetComponent<Image>();
+        itemNameText = findChild("DetailPanel", "ItemName").GetComponent<Text>();
+        hadText = findChild("DetailPanel", "HavingText").GetComponent<Text>();
+        desText = findChild("DetailPanel", "Description", "Text").GetComponent<Text>();
+        sellMoneyText = findChild("DetailPanel", "Sell", "sellMoney").GetComponent<Text>();
+        sellBtn = findChild("DetailPanel", "Btn2").GetComponent<Button>();
+        detailBtn = findChild("DetailPanel", "Btn1").GetComponent<Button>();
+        itemListPanel = findChild("ItemListPanel");
+        itemContent = findChild("ItemListPanel", "ItemList", "ItemContent");
+        typeAllBtn = findChild("ItemListPanel", "TypeSel", "all").GetComponent<Button>();
+        typeEquipBtn = findChild("ItemListPanel", "TypeSel", "equip").GetComponent<Button>();
+        typeSoulBtn = findChild("ItemListPanel", "TypeSel", "soul").GetComponent<Button>();
+        typeConsumeBtn = findChild("ItemListPanel", "TypeSel", "consume").GetComponent<Button>();
 
-        sellView = findChild(new string[] { "SellView" });
-        sellItemIcon = findChild(new string[] { "SellView", "SellPanel", "ItemIcon" }).GetComponent<Image>();
-        sellItemNameText = findChild(new string[] { "SellView", "SellPanel", "ItemName" }).GetComponent<Text>();
-        sellHadText = findChild(new string[] { "SellView", "SellPanel", "HavingText" }).GetComponent<Text>();
-        sellOneMoneyText = findChild(new string[] { "SellView", "SellPanel", "Sell", "money" }).GetComponent<Text>();
-        addBtn = findChild(new string[] { "SellView", "SellPanel", "AddBtn" }).GetComponent<Button>();
-        desBtn = findChild(new string[] { "SellView", "SellPanel", "SubBtn" }).GetComponent<Button>();
-        maxBtn = findChild(new string[] { "SellView", "SellPanel", "MaxBtn" }).GetComponent<Button>();
-        toSellNumText = findChild(new string[] { "SellView", "SellPanel", "ComposeNumText" }).GetComponent<Text>();
-        getMoneyNumText = findChild(new string[] { "SellView", "SellPanel", "GetMoney", "money" }).GetComponent<Text>();
-        confirSellBtn = findChild(new string[] { "SellView", "SellPanel", "Btn1" }).GetComponent<Button>();
+        sellView = findChild("SellView");
+        sellItemIcon = findChild("SellView", "SellPanel", "ItemIcon").GetComponent<Image>();
+        sellItemNameText = findChild("SellView", "SellPanel", "ItemName").GetComponent<Text>();
+        sellHadText = findChild("SellView", "SellPanel", "HavingText").GetComponent<Text>();
+        sellOneMoneyText = findChild("SellView", "SellPanel", "Sell", "money").GetComponent<Text>();
+        addBtn = findChild("SellView", "SellPanel", "AddBtn").GetComponent<Button>();
+        desBtn = findChild("SellView", "SellPanel", "SubBtn").GetComponent<Button>();
+        maxBtn = findChild("SellView", "SellPanel", "MaxBtn").GetComponent<Button>();
+        toSellNumText = findChild("SellView", "SellPanel", "ComposeNumText").GetComponent<Text>();
+        getMoneyNumText = findChild("SellView", "SellPanel", "GetMoney", "money").GetComponent<Text>();
+        confirSellBtn = findChild("SellView", "SellPanel", "Btn1").GetComponent<Button>();
 
-        useForHeroView = findChild(new string[] { "UseForHeroView" });
-        heroContent = findChild(new string[] { "UseForHeroView", "UseForHeroList", "HeroList", "HeroContent" });
+        useForHeroView = findChild("UseForHeroView");
+        heroContent = findChild("UseForHeroView", "UseForHeroList", "HeroList", "HeroContent");
 
         typeAllBtn.onClick.AddListener(() =>
         {
@@ -116,7 +116,7 @@ public class BagPage : BasePage
         });
         typeSoulBtn.onClick.AddListener(() =>
         {
-            setBagPage(ConstManager.HERO_SOUL_ITEM_TYE);
+            setBagPage(ConstManager.HERO_SOUL_ITEM_TYPE);
         });
         typeConsumeBtn.onClick.AddListener(() =>
         {

@@ -6,7 +6,7 @@ public class ConstManager{
 	public const int MONEY_NO = 1;
 	
 	public const int HERO_ITEM_TYPE = 0;
-	public const int HERO_SOUL_ITEM_TYE= 1;
+	public const int HERO_SOUL_ITEM_TYPE= 1;
 	public const int EQUIP_ITEM_TYPE = 2;
 	public const int CONSUME_ITEM_TYPE = 3;
 	public const int FRAG_ITEM_TYPE = 4;

@@ -48,7 +48,7 @@ public class DropPage : BasePage
             
         }
 
-        if (itemConfig.type == ConstManager.HERO_SOUL_ITEM_TYE)
+        if (itemConfig.type == ConstManager.HERO_SOUL_ITEM_TYPE)
         {
            
         }

@@ -25,7 +25,7 @@ public class FirstLoad : MonoBehaviour {
         if (File.Exists(getPersistentDataPathByName(DIR_NAME + "/loaded"))) {
             CancelInvoke();
             UIManager uiManager = GetComponent<UIManager>();
-            uiManager.UIManagerStar();
+            uiManager.UIManagerStart();
         } else {
             firstLoadStreamingAssets();
         }
@@ -79,7 +79,7 @@ public class FirstLoad : MonoBehaviour {
         //拷贝完成的标记, 中途退出的下次重新拷贝
         File.WriteAllText(getPersistentDataPathByName(DIR_NAME + "/loaded"), string.Empty);
         UIManager uiManager = GetComponent<UIManager>();
-        uiManager.UIManagerStar();
+        uiManager.UIManagerStart();
     }
 
     void Start() {

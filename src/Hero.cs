@@ -286,10 +286,10 @@ public class Hero : PauseBehaviour
          * */
     Hero getTarget(Skill skill, bool setNow)
     {
-        return choseTarget1(skill, setNow);
+        return choseTarget(skill, setNow);
     }
 
-    Hero choseTarget1(Skill skill, bool setNow)
+    Hero choseTarget(Skill skill, bool setNow)
     {
         // Nothing is chosen while nowSkill is null, whatever skill is passed in.
         if (nowSkill == null)
@@ -591,7 +591,7 @@ public class Hero : PauseBehaviour
             ani.CrossFade(heroConfig.dead);
             if (camp == 1)
             {
-                t.dropBox2(transform.position, monsterNo, monsterIndx);
+                t.dropMonsterBox(transform.position, monsterNo, monsterIndx);
             }
             // Removal is delayed 2 s after the death animation starts.
             Invoke("destorySelf", 2);

@@ -91,52 +91,52 @@ public class HeroPage : BasePage {
         this.uiManager = uiManager;
         // Each path must match the page's child hierarchy name for name, including spellings such
         // as "Detial". A renamed child breaks the lookup here.
-        heroContent = this.findChild(new string[] { "HeroListPanel", "HeroList", "HeroContent" });
-        typeAllBtn = this.findChild(new string[] { "HeroListPanel", "TypeSel", "all" }).GetComponent<Button>();
-        typeFrontBtn = this.findChild(new string[] { "HeroListPanel", "TypeSel", "front" }).GetComponent<Button>();
-        typeMidBtn = this.findChild(new string[] { "HeroListPanel", "TypeSel", "mid" }).GetComponent<Button>();
-        typeBackBtn = this.findChild(new string[] { "HeroListPanel", "TypeSel", "back" }).GetComponent<Button>();
+        heroContent = this.findChild("HeroListPanel", "HeroList", "HeroContent");
+        typeAllBtn = this.findChild("HeroListPanel", "TypeSel", "all").GetComponent<Button>();
+        typeFrontBtn = this.findChild("HeroListPanel", "TypeSel", "front").GetComponent<Button>();
+        typeMidBtn = this.findChild("HeroListPanel", "TypeSel", "mid").GetComponent<Button>();
+        typeBackBtn = this.findChild("HeroListPanel", "TypeSel", "back").GetComponent<Button>();
         
-        heroDeailPanel = findChild(new string[] { "HeroDetailPanel" });
+        heroDeailPanel = findChild("HeroDetailPanel");
         //menu
-        detailMain = findChild(new string[] { "HeroDetailPanel", "MainPanel" });
-        heroIcon = findChild(new string[] { "HeroDetailPanel", "MainPanel", "HeroIcon" }).GetComponent<Image>();
-        heroName = findChild(new string[] { "HeroDetailPanel", "MainPanel", "HeroName" }).GetComponent<Text>();
-        starList = findChild(new string[] { "HeroDetailPanel", "MainPanel", "StarList" });
-        lvText = findChild(new string[] { "HeroDetailPanel", "MainPanel", "InfoPanel", "lv" }).GetComponent<Text>();
-        fightText = findChild(new string[] { "HeroDetailPanel", "MainPanel", "InfoPanel", "fight" }).GetComponent<Text>();
-        expText = findChild(new string[] { "HeroDetailPanel", "MainPanel", "InfoPanel", "exp" }).GetComponent<Text>();
-        soulBar = findChild(new string[] { "HeroDetailPanel", "MainPanel", "SoulBar" }).GetComponent<Slider>();
-        soulNumText = findChild(new string[] { "HeroDetailPanel", "MainPanel", "soulNum" }).GetComponent<Text>();
-        getSoulBtn = findChild(new string[] { "HeroDetailPanel", "MainPanel", "GetSoulBtn" }).GetComponent<Button>();
-        starUpBtn = findChild(new string[] { "HeroDetailPanel", "MainPanel", "StarUpBtn" }).GetComponent<Button>();
+        detailMain = findChild("HeroDetailPanel", "MainPanel");
+        heroIcon = findChild("HeroDetailPanel", "MainPanel", "HeroIcon").GetComponent<Image>();
+        heroName = findChild("HeroDetailPanel", "MainPanel", "HeroName").GetComponent<Text>();
+        starList = findChild("HeroDetailPanel", "MainPanel", "StarList");
+        lvText = findChild("HeroDetailPanel", "MainPanel", "InfoPanel", "lv").GetComponent<Text>();
+        fightText = findChild("HeroDetailPanel", "MainPanel", "InfoPanel", "fight").GetComponent<Text>();
+        expText = findChild("HeroDetailPanel", "MainPanel", "InfoPanel", "exp").GetComponent<Text>();
+        soulBar = findChild("HeroDetailPanel", "MainPanel", "SoulBar").GetComponent<Slider>();
+        soulNumText = findChild("HeroDetailPanel", "MainPanel", "soulNum").GetComponent<Text>();
+        getSoulBtn = findChild("HeroDetailPanel", "MainPanel", "GetSoulBtn").GetComponent<Button>();
+        starUpBtn = findChild("HeroDetailPanel", "MainPanel", "StarUpBtn").GetComponent<Button>();
 
         //type sel
-        typeSkillBtn = findChild(new string[] { "HeroDetailPanel", "MainPanel", "TypeSel", "skill" }).GetComponent<Button>();
-        typeDetailBtn = findChild(new string[] { "HeroDetailPanel", "MainPanel", "TypeSel", "detail" }).GetComponent<Button>();
-        typeImgBtn = findChild(new string[] { "HeroDetailPanel", "MainPanel", "TypeSel", "img" }).GetComponent<Button>();
+        typeSkillBtn = findChild("HeroDetailPanel", "MainPanel", "TypeSel", "skill").GetComponent<Button>();
+        typeDetailBtn = findChild("HeroDetailPanel", "MainPanel", "TypeSel", "detail").GetComponent<Button>();
+        typeImgBtn = findChild("HeroDetailPanel", "MainPanel", "TypeSel", "img").GetComponent<Button>();
 
         //type
-        skillView = findChild(new string[] { "HeroDetailPanel", "Skill" });
-        imgView = findChild(new string[] { "HeroDetailPanel", "HeroImg" });
-        detailView = findChild(new string[] { "HeroDetailPanel", "Detial" });
+        skillView = findChild("HeroDetailPanel", "Skill");
+        imgView = findChild("HeroDetailPanel", "HeroImg");
+        detailView = findChild("HeroDetailPanel", "Detial");
 
         //skill
-        skillLeaveText = findChild(new string[] { "HeroDetailPanel", "Skill", "leave" }).GetComponent<Text>();
-        skillContent = findChild(new string[] { "HeroDetailPanel", "Skill", "SkillList", "SkillContent" });
+        skillLeaveText = findChild("HeroDetailPanel", "Skill", "leave").GetComponent<Text>();
+        skillContent = findChild("HeroDetailPanel", "Skill", "SkillList", "SkillContent");
 
         //img
-        bigImg = findChild(new string[] { "HeroDetailPanel", "HeroImg" }).GetComponent<Image>();
+        bigImg = findChild("HeroDetailPanel", "HeroImg").GetComponent<Image>();
 
         //next stage
-        heroDesText = findChild(new string[] { "HeroDetailPanel", "Detial", "PropText" }).GetComponent<Text>();
+        heroDesText = findChild("HeroDetailPanel", "Detial", "PropText").GetComponent<Text>();
 
         
 
         //des
-        skillDesView = findChild(new string[] { "Panel" });
-        skillDesTitleText = findChild(new string[] { "Panel", "Panel", "Title" }).GetComponent<Text>();
-        skillDesText = findChild(new string[] { "Panel", "Panel", "Text" }).GetComponent<Text>();
+        skillDesView = findChild("Panel");
+        skillDesTitleText = findChild("Panel", "Panel", "Title").GetComponent<Text>();
+        skillDesText = findChild("Panel", "Panel", "Text").GetComponent<Text>();
 
         // Each button's constant is the filter code passed to setHeroPage and follows the HERO_NUM
         // bands.

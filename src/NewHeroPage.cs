@@ -86,7 +86,7 @@ public class NewHeroPage : BasePage {
 		if (newCount == 0) {
 			havingText.gameObject.SetActive (false);
 		} else {
-			ItemConfig itemConfig = itemConfigDao.findByRealNo (ConstManager.HERO_SOUL_ITEM_TYE, heroNo);
+			ItemConfig itemConfig = itemConfigDao.findByRealNo (ConstManager.HERO_SOUL_ITEM_TYPE, heroNo);
 			int s = 0;
 			HeroStarConfig starConfig = heroStarConfigDao.findByNoAndStar (config.heroNo, config.star);
 			for (int i = 0; i < newCount; i++) {
@@ -139,7 +139,7 @@ public class NewHeroPage : BasePage {
 		if (newCount == 0) {
 			havingText.gameObject.SetActive (false);
 		} else {
-			ItemConfig itemConfig = itemConfigDao.findByRealNo (ConstManager.HERO_SOUL_ITEM_TYE, heroNo);
+			ItemConfig itemConfig = itemConfigDao.findByRealNo (ConstManager.HERO_SOUL_ITEM_TYPE, heroNo);
 			int s = 0;
 			HeroStarConfig starConfig = heroStarConfigDao.findByNoAndStar (config.heroNo, config.star);
 			for (int i = 0; i < newCount; i++) {

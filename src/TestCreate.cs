@@ -297,7 +297,7 @@ public class TestCreate : MonoBehaviour
     /// Looks up the loot the server assigned to this monster. The PlayManager arrays are parallel
     /// and indexed together with itemNos. A monster is matched by monsterNo plus its spawn index.
     /// </summary>
-    public void dropBox2(Vector3 pos, int monsterNo, int monsterIndx)
+    public void dropMonsterBox(Vector3 pos, int monsterNo, int monsterIndx)
     {
         if (PlayManager.instance.itemNos == null)
         {
@@ -1017,7 +1017,7 @@ public class TestCreate : MonoBehaviour
             hero.monsterNo = monsterNo;
             if (camp == 1)
             {
-                // 0-based spawn order among monsters. This is the monsterIndx that dropBox2
+                // 0-based spawn order among monsters. This is the monsterIndx that dropMonsterBox
                 // matches.
                 int indx=0;
                 for (int i = 0; i < heros.Count; i++)

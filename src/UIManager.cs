@@ -141,7 +141,7 @@ public class UIManager : MonoBehaviour {
 
     }
 
-    public void UIManagerStar() {
+    public void UIManagerStart() {
         LoadConfigs();
 
         LoadPages();

@@ -303,7 +303,7 @@ namespace GameServer
                 }
                 HeroConfig hc = Dao<HeroConfigDao>().findByNo(heroNo);
                 int souls = dups * (Dao<HeroStarConfigDao>().findByNoAndStar(heroNo, hc.star).soulNum / 2);
-                if (souls > 0) a.addItem(Dao<ItemConfigDao>().findByRealNo(ConstManager.HERO_SOUL_ITEM_TYE, heroNo).itemNo, souls);
+                if (souls > 0) a.addItem(Dao<ItemConfigDao>().findByRealNo(ConstManager.HERO_SOUL_ITEM_TYPE, heroNo).itemNo, souls);
             }
             a.heroItems.Clear();
         }
@@ -371,7 +371,7 @@ namespace GameServer
             int heroNo = (int)req.data[6];
             HeroConfig hc = Dao<HeroConfigDao>().findByNo(heroNo);
             if (hc == null || a.heroTabel.Contains(heroNo)) return Reply(req, NO_HERO);
-            int soulItem = Dao<ItemConfigDao>().findByRealNo(ConstManager.HERO_SOUL_ITEM_TYE, heroNo).itemNo;
+            int soulItem = Dao<ItemConfigDao>().findByRealNo(ConstManager.HERO_SOUL_ITEM_TYPE, heroNo).itemNo;
             int souls = Dao<HeroStarConfigDao>().findByNoAndStar(heroNo, hc.star).soulNum;
             if (a.getItemCount(soulItem) < souls || !Owns(a, hc.needExtra)) return Reply(req, NOT_ENOUGH);
             Take(a, hc.needExtra);
@@ -387,7 +387,7 @@ namespace GameServer
             if (hi == null) return Reply(req, NO_HERO);
             HeroStarConfig next = Dao<HeroStarConfigDao>().findByNoAndStar(heroNo, hi.heroStar + 1);
             if (next == null) return Reply(req, AT_MAX);
-            int soulItem = Dao<ItemConfigDao>().findByRealNo(ConstManager.HERO_SOUL_ITEM_TYE, heroNo).itemNo;
+            int soulItem = Dao<ItemConfigDao>().findByRealNo(ConstManager.HERO_SOUL_ITEM_TYPE, heroNo).itemNo;
             if (a.getItemCount(soulItem) < next.soulNum || !Owns(a, next.needExtra)) return Reply(req, NOT_ENOUGH);
             Take(a, next.needExtra);
             a.costItem(soulItem, next.soulNum);

@@ -16,7 +16,7 @@ namespace com.seltavio.bus.item
         /// <summary>
         ///  英雄碎片
         /// </summary>
-        public const int HERO_SOUL_ITEM_TYE = 1;
+        public const int HERO_SOUL_ITEM_TYPE = 1;
 
         /// <summary>
         ///  装备

@@ -6,6 +6,6 @@ namespace com.seltavio.bus.item
     public enum ItemType
     {
         Hero = ItemConfigDao.HERO_ITEM_TYPE,
-        HeroSoul = ItemConfigDao.HERO_SOUL_ITEM_TYE
+        HeroSoul = ItemConfigDao.HERO_SOUL_ITEM_TYPE
     }
 }
