@@ -66,7 +66,7 @@ public class FirstLoad : MonoBehaviour {
     }
 
     public void firstLoadStreamingAssetsOthers() {
-        string desDir = getPersistentDataPathByName("YDATA/assets");
+        string desDir = getPersistentDataPathByName(DIR_NAME + "/assets");
         createDirAndParent(desDir);
         string sourDir = Application.streamingAssetsPath;
 

@@ -18,8 +18,8 @@ namespace GameServer
             string src = AppContext.BaseDirectory;
             while (src != null && !File.Exists(Path.Combine(src, "src", "Game.csproj"))) src = Path.GetDirectoryName(src);
             string data = Path.Combine(Path.GetTempPath(), "game-server-" + Environment.ProcessId);
-            Directory.CreateDirectory(Path.Combine(data, "YDATA"));
-            Directory.CreateSymbolicLink(Path.Combine(data, "YDATA", "assets"), Path.Combine(src, "src", "StreamingAssets"));
+            Directory.CreateDirectory(Path.Combine(data, FirstLoad.DIR_NAME));
+            Directory.CreateSymbolicLink(Path.Combine(data, FirstLoad.DIR_NAME, "assets"), Path.Combine(src, "src", "StreamingAssets"));
             Application.persistentDataPath = data;
             Debug.quiet = true;
             UIManager.LoadConfigs();

@@ -280,7 +280,7 @@ namespace com.seltavio.kernel
         {
             // Asset paths are resolved under YDATA/assets in persistent data storage, not in
             // streaming assets.
-            return FirstLoad.getPersistentDataPathByName("YDATA/assets/" + path);
+            return FirstLoad.getPersistentDataPathByName(FirstLoad.DIR_NAME + "/assets/" + path);
         }
     }
 }
