@@ -160,30 +160,30 @@ public class NetManager
         {
             lock (inRecvMsg)
             {
-                List<com.seltavio.kernel.Message> removeMst = new List<com.seltavio.kernel.Message>();
+                List<com.seltavio.kernel.Message> removeMsgs = new List<com.seltavio.kernel.Message>();
                 for (int i = 0; i < inRecvMsg.Count; i++)
                 {
                     com.seltavio.kernel.Message recvMsg = inRecvMsg[i];
-                    ConstMsgCallBack msgCallBack = (ConstMsgCallBack)constMsgHandlers[recvMsg.MsgId];
-                    if (msgCallBack != null)
+                    ConstMsgCallBack handler = (ConstMsgCallBack)constMsgHandlers[recvMsg.MsgId];
+                    if (handler != null)
                     {
-                        msgCallBack(recvMsg);
-                        removeMst.Add(recvMsg);
+                        handler(recvMsg);
+                        removeMsgs.Add(recvMsg);
                     }
                     //超时重发消息的回调
                     if (recvMsg.MsgId == MsgCmd.USER_LOGIN_CMD && recvMsg.replyId == 1)
                     {
-                        removeMst.Add(recvMsg);
+                        removeMsgs.Add(recvMsg);
                     }
                     //没有处理者也不在等待中的回复
-                    else if (msgCallBack == null && !waitForMsgs.Exists(w => recvMsg.replyId == w.MsgId && recvMsg.replyTimeTick == w.TimeTick))
+                    else if (handler == null && !waitForMsgs.Exists(w => recvMsg.replyId == w.MsgId && recvMsg.replyTimeTick == w.TimeTick))
                     {
-                        removeMst.Add(recvMsg);
+                        removeMsgs.Add(recvMsg);
                     }
                 }
-                for (int i = 0; i < removeMst.Count; i++)
+                for (int i = 0; i < removeMsgs.Count; i++)
                 {
-                    inRecvMsg.Remove(removeMst[i]);
+                    inRecvMsg.Remove(removeMsgs[i]);
                 }
             }
         }

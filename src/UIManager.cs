@@ -90,8 +90,8 @@ public class UIManager : MonoBehaviour {
         if (!isLoadConfigs) {
             isLoadConfigs = true;
             Assembly asm = Assembly.GetExecutingAssembly();
-            Type[] mClss = asm.GetTypes();
-            foreach (Type cls in mClss) {
+            Type[] types = asm.GetTypes();
+            foreach (Type cls in types) {
                 if (cls.FullName.EndsWith("Dao")) {
                     if (cls.FullName.StartsWith("com.seltavio.bus") || cls.FullName.StartsWith("com.seltavio._public")) {
                         if (!configDaos.Contains(cls.FullName)) {
@@ -109,9 +109,9 @@ public class UIManager : MonoBehaviour {
     void LoadPages() {
 
         Assembly asm = Assembly.GetExecutingAssembly();
-        Type[] mClss = asm.GetTypes();
+        Type[] types = asm.GetTypes();
 
-        foreach (Type cls in mClss) {
+        foreach (Type cls in types) {
 
             if (cls.BaseType == typeof(BasePage)) {
                 GameObject page = transform.FindChild(cls.Name).gameObject;

@@ -145,9 +145,9 @@ namespace com.seltavio.kernel {
         {
             // Only Message is named on the wire: its data holds primitives, strings and their
             // arrays, which need no binding. Any other type is refused, not loaded.
-            System.Reflection.Assembly ass = System.Reflection.Assembly.GetExecutingAssembly();
+            System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
             if (typeof(Message).FullName.Equals(typeName))
-                return ass.GetType(typeName);
+                return asm.GetType(typeName);
             throw new System.Runtime.Serialization.SerializationException("type not allowed: " + typeName);
         }
     }
