@@ -322,9 +322,9 @@ public class CallPage : BasePage
             {
                 long current = PlayManager.instance.getServerTicks();
 
-                long testTime = (current - callInfo.lastFreeTime);
+                long sinceFree = (current - callInfo.lastFreeTime);
 
-                long s = Utils.subSeconds(testTime);
+                long s = Utils.subSeconds(sinceFree);
 
                 // The remaining cooldown is coldTime minus the seconds elapsed. For example, a
                 // coldTime of 600 with 450 s elapsed leaves 150 s; a result of zero or less means

@@ -303,25 +303,25 @@ public class Hero : PauseBehaviour
         }
         // Scans in list order, not by distance: returns the first living enemy in range, else the
         // last living enemy seen.
-        Hero min = null;
+        Hero enemy = null;
         for (int i = 0; i < t.heros.Count; i++)
         {
             if (t.heros[i] != null && t.heros[i].camp != camp && t.heros[i].hp > 0)
             {
-                min = t.heros[i];
+                enemy = t.heros[i];
                 // With setNow, target is overwritten by each candidate, so it ends equal to the
                 // returned hero.
                 if (setNow)
                 {
-                    target = min;
+                    target = enemy;
                 }
-                if (inRange(skill, min))
+                if (inRange(skill, enemy))
                 {
-                    return min;
+                    return enemy;
                 }
             }
         }
-        return min;
+        return enemy;
     }
 
     //选择技能
@@ -345,10 +345,10 @@ public class Hero : PauseBehaviour
             // until one resolves, or ends with no skill after a full round of both lists.
             for (int n = 0; info == null && n < orderA.Length + orderB.Length; n++)
             {
-                int rand = 0;
+                int skillNo = 0;
                 if (skillIndx < orderA.Length)
                 {
-                    rand = int.Parse(orderA[skillIndx++]);
+                    skillNo = int.Parse(orderA[skillIndx++]);
                 }
                 else
                 {
@@ -356,10 +356,10 @@ public class Hero : PauseBehaviour
                     // orderB entries, skillIndx 6 wraps to 2+(4%3)=3, reads orderB[1] and becomes
                     // 4.
                     skillIndx = orderA.Length+(skillIndx- orderA.Length) % orderB.Length;
-                    rand = int.Parse(orderB[skillIndx- orderA.Length]);
+                    skillNo = int.Parse(orderB[skillIndx- orderA.Length]);
                     skillIndx++;
                 }
-                info = findBySkillNo(rand);
+                info = findBySkillNo(skillNo);
             }
             nowSkill = info == null ? null : Skill.createSkill(info.SkillNo, info.Level, false, this);
         }
