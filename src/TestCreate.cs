@@ -837,8 +837,8 @@ public class TestCreate : MonoBehaviour
     private void Start()
     {
         UnityEngine.Screen.SetResolution(960, 640, true);
-        // -1 keeps the screen from sleeping during battle.
-        UnityEngine.Screen.sleepTimeout = -1;
+        // Keeps the screen from sleeping during battle.
+        UnityEngine.Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
         instance = this;
         err = string.Empty;

@@ -121,6 +121,11 @@ namespace UnityEngine
         public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
     }
 
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1;
+    }
+
     public static class LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
