@@ -41,7 +41,7 @@ public class BagPage : BasePage
     public Text sellHadText;
     public Text sellOneMoneyText;
     public Button addBtn;
-    public Button desBtn;
+    public Button subBtn;
     public Button maxBtn;
     public Text toSellNumText;
     public Text getMoneyNumText;
@@ -97,7 +97,7 @@ public class BagPage : BasePage
         sellHadText = findChild("SellView", "SellPanel", "HavingText").GetComponent<Text>();
         sellOneMoneyText = findChild("SellView", "SellPanel", "Sell", "money").GetComponent<Text>();
         addBtn = findChild("SellView", "SellPanel", "AddBtn").GetComponent<Button>();
-        desBtn = findChild("SellView", "SellPanel", "SubBtn").GetComponent<Button>();
+        subBtn = findChild("SellView", "SellPanel", "SubBtn").GetComponent<Button>();
         maxBtn = findChild("SellView", "SellPanel", "MaxBtn").GetComponent<Button>();
         toSellNumText = findChild("SellView", "SellPanel", "ComposeNumText").GetComponent<Text>();
         getMoneyNumText = findChild("SellView", "SellPanel", "GetMoney", "money").GetComponent<Text>();
@@ -246,8 +246,8 @@ public class BagPage : BasePage
         {
             sellAdd();
         });
-        desBtn.onClick.RemoveAllListeners();
-        desBtn.onClick.AddListener(() =>
+        subBtn.onClick.RemoveAllListeners();
+        subBtn.onClick.AddListener(() =>
         {
             sellDec();
         });

@@ -34,7 +34,7 @@ public class FragPage : BasePage
     public Text sellHadText;
     public Text sellOneMoneyText;
     public Button addBtn;
-    public Button desBtn;
+    public Button subBtn;
     public Button maxBtn;
     public Text toSellNumText;
     public Text getMoneyNumText;
@@ -79,7 +79,7 @@ public class FragPage : BasePage
         sellHadText = findChild("SellView", "SellPanel", "HavingText").GetComponent<Text>();
         sellOneMoneyText = findChild("SellView", "SellPanel", "Sell", "money").GetComponent<Text>();
         addBtn = findChild("SellView", "SellPanel", "AddBtn").GetComponent<Button>();
-        desBtn = findChild("SellView", "SellPanel", "SubBtn").GetComponent<Button>();
+        subBtn = findChild("SellView", "SellPanel", "SubBtn").GetComponent<Button>();
         maxBtn = findChild("SellView", "SellPanel", "MaxBtn").GetComponent<Button>();
         toSellNumText = findChild("SellView", "SellPanel", "ComposeNumText").GetComponent<Text>();
         getMoneyNumText = findChild("SellView", "SellPanel", "GetMoney", "money").GetComponent<Text>();
@@ -136,12 +136,12 @@ public class FragPage : BasePage
 
             GameObject obj = uiManager.InstancePrefab("ItemPref", itemContent.transform);
             Button button = obj.GetComponent<Button>();
-            Text backText = obj.transform.FindChild("Text").GetComponent<Text>();
+            Text itemLabel = obj.transform.FindChild("Text").GetComponent<Text>();
             button.image.sprite = Utils.fromPath(itemConfig.img);
 
             FragMentConfig config = fragMentConfigDao.findByNo(real.itemNo);
             // Shown as held/needed, for example 7/10 when 7 of 10 required pieces are owned.
-            backText.text = PlayManager.instance.getItemCount(itemNo) + "/" + config.needNum;
+            itemLabel.text = PlayManager.instance.getItemCount(itemNo) + "/" + config.needNum;
             button.onClick.RemoveAllListeners();
             // itemConfig is declared inside the loop, so each button captures its own entry.
             button.onClick.AddListener(delegate()
@@ -215,8 +215,8 @@ public class FragPage : BasePage
             sellAdd();
         });
 
-        desBtn.onClick.RemoveAllListeners();
-        desBtn.onClick.AddListener(delegate()
+        subBtn.onClick.RemoveAllListeners();
+        subBtn.onClick.AddListener(delegate()
          {
              sellDec();
          });
@@ -339,15 +339,15 @@ public class FragPage : BasePage
     /// </summary>
     public void showUse(int itemNo)
     {
-        ItemConfig config1 = itemConfigDao.findByNo(itemNo);
-        ItemConfig real = itemConfigDao.findByNo(config1.realNo);
+        ItemConfig fragConfig = itemConfigDao.findByNo(itemNo);
+        ItemConfig real = itemConfigDao.findByNo(fragConfig.realNo);
         FragMentConfig config = fragMentConfigDao.findByNo(real.itemNo);
 
-        if (PlayManager.instance.getItemCount(config1.itemNo) < config.needNum)
+        if (PlayManager.instance.getItemCount(fragConfig.itemNo) < config.needNum)
         {
             ErrorMsgPanel panel = uiManager.findPages<ErrorMsgPanel>();
             panel.show(PlayManager.instance.getStringValue("err"),
-                    string.Format(PlayManager.instance.getStringValue("item_not_enough"), config1.itemName),
+                    string.Format(PlayManager.instance.getStringValue("item_not_enough"), fragConfig.itemName),
                     PlayManager.instance.getStringValue("ok"));
             return;
         }
